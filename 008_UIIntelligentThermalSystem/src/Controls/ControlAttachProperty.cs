@@ -1,0 +1,38 @@
+using System.Windows;
+
+namespace UIIntelligentThermalSystem.Controls
+{
+    /// <summary>
+    /// Attached properties for templates. HeadTitle and Explain default to an empty string, and
+    /// TipInfo holds a Style that defaults to null.
+    /// </summary>
+    public class ControlAttachProperty
+    {
+        public static readonly DependencyProperty HeadTitleProperty =
+       DependencyProperty.RegisterAttached("HeadTitle", typeof(string), typeof(ControlAttachProperty), new FrameworkPropertyMetadata(""));
+
+        /// <summary>
+        /// Reads through ToString, while GetExplain casts.
+        /// </summary>
+        public static string GetHeadTitle(DependencyObject d) => d.GetValue(HeadTitleProperty).ToString();
+
+        public static void SetHeadTitle(DependencyObject obj, string value) => obj.SetValue(HeadTitleProperty, value);
+
+        public static readonly DependencyProperty ExplainProperty =
+       DependencyProperty.RegisterAttached("Explain", typeof(string), typeof(ControlAttachProperty), new FrameworkPropertyMetadata(""));
+
+        public static string GetExplain(DependencyObject d) => (string)d.GetValue(ExplainProperty);
+
+        public static void SetExplain(DependencyObject obj, string value) => obj.SetValue(ExplainProperty, value);
+
+
+        public static readonly DependencyProperty TipInfoProperty =
+                DependencyProperty.RegisterAttached("TipInfo", typeof(System.Windows.Style), typeof(ControlAttachProperty), new FrameworkPropertyMetadata(null));
+
+        public static System.Windows.Style GetTipInfo(DependencyObject d) => (System.Windows.Style)d.GetValue(TipInfoProperty);
+
+        public static void SetTipInfo(DependencyObject obj, string value) => obj.SetValue(TipInfoProperty, value);
+
+
+    }
+}
