@@ -171,10 +171,11 @@ namespace PluginAPI
             {
                 if (!string.IsNullOrEmpty(action))
                 {
-                    byte[] actionByte = Encoding.UTF8.GetBytes(action);
+                    // The agent reads both as C strings: each array ends with its terminating zero.
+                    byte[] actionByte = Encoding.UTF8.GetBytes(action + "\0");
                     byte[] dataBytes = null;
                     if (string.IsNullOrEmpty(data) == false)
-                        dataBytes = Encoding.UTF8.GetBytes(data);
+                        dataBytes = Encoding.UTF8.GetBytes(data + "\0");
 
                     StringBuilder respData = new StringBuilder();
                     respData.Capacity = 2048;

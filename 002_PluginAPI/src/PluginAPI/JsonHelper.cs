@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 #endregion using...
 
-namespace SmartAssist.Common
+namespace PluginAPI
 {
     /// <summary>
     /// Json解析类

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-namespace SmartAssist.Common
+namespace PluginAPI
 {
     /// <summary>
     /// Assist日志记录帮助类
@@ -91,7 +91,7 @@ namespace SmartAssist.Common
             }
         }
 
-        internal static void Error(System.Exception ex)
+        public static void Error(System.Exception ex)
         {
             LogHelper.Info(ex);
         }
@@ -111,6 +111,11 @@ namespace SmartAssist.Common
             {
 
             }
+        }
+
+        public static void InitLogWithName(string LogFileName)
+        {
+            InitLog(LogFileName);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 
-namespace SmartAssist.Common
+namespace PluginAPI
 {
     public class AssistTool
     {
