@@ -7,7 +7,7 @@ using System;
 using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
-using static PelviDex.Utils.RegistryHelper;
+using static PluginAPI.RegeditMonitor;
 
 namespace PelviDex.Monitor
 {

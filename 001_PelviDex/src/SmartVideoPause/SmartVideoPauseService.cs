@@ -205,15 +205,13 @@ namespace PelviDex.SmartVideoPause
                 if (HPDServiceStatus == HPDServiceStatusType.PresentDetect && setState == VideoStateType.Active)
                 {
                     #region 狸播的soundmeter获取音量的值一直为0导致发送播放热键后获取到的值还是0造成播放失败的特殊处理
-                    // The play command's outcome is not captured, so result stays false for this
-                    // player.
                     if (matchedProcess.ProcessName == "LePlayer")
                     {
                         try
                         {                          
                             string ldPlayerCmd = matchedProcess.Process.MainModule.FileName + " evritra-ai:play";
                             LogHelper.WriteLog("play " + matchedProcess.ProcessName + " command " + ldPlayerCmd);
-                            HotKeyMessageHelper.SendCmdCommand(ldPlayerCmd);
+                            result = HotKeyMessageHelper.SendCmdCommand(ldPlayerCmd);
                             return result;
                         }
                         catch (Exception ex4)
@@ -223,7 +221,7 @@ namespace PelviDex.SmartVideoPause
                         }
                     }
                     #endregion
-                    PresentDetectedHandler(matchedProcess);
+                    result = PresentDetectedHandler(matchedProcess);
                 }
                 else
                 {
@@ -262,7 +260,7 @@ namespace PelviDex.SmartVideoPause
                     LastPauseTime = DateTime.Now.ToString(),
                     IsLastSetSuccessed = isLastSetSuccessed
                 };
-                string json = ConfigHelper.GetJson(obj);
+                string json = JsonHelper.ToJSON(obj);
                 RegistryHelper.WriteRegStatus(GlobalVar.RegKey_LastVideoPauseTime, json);
             }
             catch (Exception)
@@ -278,7 +276,7 @@ namespace PelviDex.SmartVideoPause
                 string regStatus = RegistryHelper.GetRegStatus<string>(GlobalVar.RegKey_LastVideoPauseTime);
                 if (regStatus != null)
                 {
-                    result = ConfigHelper.FromJson<VideoOptionStatus>(regStatus);
+                    result = JsonHelper.FromJSON<VideoOptionStatus>(regStatus);
                 }
             }
             catch (Exception)
@@ -349,25 +347,24 @@ namespace PelviDex.SmartVideoPause
                         }
                         videoPlayer.WinProcess = process2;
                     }
-                    if (!videoPlayer.SpecialPlayer)
+                    if (videoPlayer.SpecialPlayer)
                     {
-                        continue;
-                    }
-                    // Several processes can share a special player's name. The first one with a
-                    // main window and a known audio state becomes WinProcess.
-                    Process[] source = (from p in processes
-                                        where p.ProcessName.Equals(videoPlayer.ProcessName)
-                                        select p).ToArray();
-                    if (source == null || source.Length == 0)
-                    {
-                        continue;
-                    }
-                    for (int i = 0; i < source.Length; i++)
-                    {
-                        if (!source[i].MainWindowHandle.Equals(IntPtr.Zero) && VideoStateType.UnKnown != GetVideoStateByPid(source[i].Id))
+                        // Several processes can share a special player's name. The first one with a
+                        // main window and a known audio state becomes WinProcess.
+                        Process[] source = (from p in processes
+                                            where p.ProcessName.Equals(videoPlayer.ProcessName)
+                                            select p).ToArray();
+                        if (source == null || source.Length == 0)
                         {
-                            videoPlayer.WinProcess = source[i];
-                            break;
+                            continue;
+                        }
+                        for (int i = 0; i < source.Length; i++)
+                        {
+                            if (!source[i].MainWindowHandle.Equals(IntPtr.Zero) && VideoStateType.UnKnown != GetVideoStateByPid(source[i].Id))
+                            {
+                                videoPlayer.WinProcess = source[i];
+                                break;
+                            }
                         }
                     }
                 }
@@ -440,8 +437,9 @@ namespace PelviDex.SmartVideoPause
             }
         }
 
-        private void PresentDetectedHandler(VideoClient matchedProcess)
+        private bool PresentDetectedHandler(VideoClient matchedProcess)
         {
+            bool flag = false;
             VideoStateType currVideoState = ((!matchedProcess.SpecialPlayer) ? GetVideoStateByPid(matchedProcess.Process.Id) : GetVideoStateByPid(matchedProcess.WinProcess.Id));
             double lastVideoPauseTimeDiff = GetLastVideoPauseTimeDiff();
             LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff}, now: {DateTime.Now}");
@@ -451,7 +449,7 @@ namespace PelviDex.SmartVideoPause
             // and only logs.
             if (lastVideoPauseTimeDiff < (double)IGNORE_DELAY_TIMER)
             {
-                bool flag = SendVideoPauseHotKeyMessage(matchedProcess);
+                flag = SendVideoPauseHotKeyMessage(matchedProcess);
                 LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} < 40s 直接发送热键进行播放操作, 操作结果 = {flag} ");
             }
             else if (lastVideoPauseTimeDiff > (double)IGNORE_DELAY_TIMER)
@@ -460,8 +458,8 @@ namespace PelviDex.SmartVideoPause
                 if ((int)currVideoState == 0)
                 {
                     LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} > 40s 当前视频状态: {currVideoState};进行播放操作；");
-                    bool flag2 = SendVideoPauseHotKeyMessage(matchedProcess);
-                    LogHelper.WriteLog($"HPD 播放结果:{flag2}");
+                    flag = SendVideoPauseHotKeyMessage(matchedProcess);
+                    LogHelper.WriteLog($"HPD 播放结果:{flag}");
                 }
                 else
                 {
@@ -472,6 +470,7 @@ namespace PelviDex.SmartVideoPause
             {
                 LogHelper.WriteLog($"2333333333333不发送热键timeDiff = {lastVideoPauseTimeDiff};currVideoState = {currVideoState}");
             }
+            return flag;
         }
 
         private bool SendVideoPauseHotKeyMessage(VideoClient vClient)
@@ -564,6 +563,7 @@ namespace PelviDex.SmartVideoPause
                         if (registry == null)
                         {
                             LogHelper.WriteLog("no status-> no operating");
+                            return;
                         }
                         LogHelper.WriteLog($"status is {registry};videoState is{softwareState}");
                         // This runs once after 30 s. A System_Lock status leaves the player
@@ -637,6 +637,7 @@ namespace PelviDex.SmartVideoPause
                         {
                             LogHelper.WriteLog("no status-> no operating");
                             t.Stop();
+                            return;
                         }
                         // The pause key is sent only when the recorded status is SCRIPT_NOBODY and
                         // the session still reads Active. A lock or any other status leaves the

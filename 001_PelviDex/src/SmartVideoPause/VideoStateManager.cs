@@ -1,4 +1,5 @@
-using CoreAudioApi;
+using NAudio.CoreAudioApi;
+using NAudio.CoreAudioApi.Interfaces;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -29,8 +30,8 @@ namespace PelviDex.SmartVideoPause
             {
                 // The result of this enumeration is discarded; only the default multimedia render
                 // endpoint below is searched.
-                _MMDeviceEnumerator?.EnumerateAudioEndPoints(EDataFlow.eRender, EDeviceState.DEVICE_STATEMASK_ALL);
-                SessionCollection sessionCollectin = _MMDeviceEnumerator?.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia)?.AudioSessionManager?.Sessions;
+                _MMDeviceEnumerator?.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.All);
+                SessionCollection sessionCollectin = _MMDeviceEnumerator?.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia)?.AudioSessionManager?.Sessions;
                 if (sessionCollectin == null || sessionCollectin.Count == 0)
                 {
                     LogHelper.WriteLog("HPD video sessions can not find");
@@ -39,7 +40,7 @@ namespace PelviDex.SmartVideoPause
                 for (int i = 0; i < sessionCollectin.Count; i++)
                 {
                     // The null-conditional skips empty slots, so a null entry never matches.
-                    if (sessionCollectin[i]?.ProcessID == pId)
+                    if (sessionCollectin[i]?.GetProcessID == pId)
                     {
                         result = sessionCollectin[i];
                         break;
@@ -143,7 +144,7 @@ namespace PelviDex.SmartVideoPause
                 {
                     result = VideoStateType.InActive;
                 }
-                LogHelper.WriteLog($"HPD video VideoStateManager GetVideoStateByAudioEndpointVolume masterPeakValue:{masterPeakValue}, sessionState:{sessionControl.State}, ProcessID: {sessionControl.ProcessID}，state:{result}");
+                LogHelper.WriteLog($"HPD video VideoStateManager GetVideoStateByAudioEndpointVolume masterPeakValue:{masterPeakValue}, sessionState:{sessionControl.State}, ProcessID: {sessionControl.GetProcessID}，state:{result}");
 
             }
             catch (Exception)

@@ -35,7 +35,7 @@ namespace PluginAPI
         public static extern int RegNotifyChangeKeyValue(IntPtr hKey, bool watchSubtree, int notifyFilter, IntPtr hEvent, [MarshalAs(UnmanagedType.Bool)] bool asynchronous);
 
         [DllImport("advapi32.dll", EntryPoint = "RegOpenKeyEx")]
-        public static extern int RegOpenKeyEx(uint hKey, string lpSubKey, RegOption dwOptions, RegSAM samDesired, ref IntPtr phkResult);
+        public static extern int RegOpenKeyEx(uint hKey, string lpSubKey, RegOption dwOptions, RegSAM samDesired, out IntPtr phkResult);
 
 
         [DllImport("kernel32.dll", EntryPoint = "SetEvent")]
