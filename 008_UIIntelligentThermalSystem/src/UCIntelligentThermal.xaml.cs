@@ -1,5 +1,4 @@
 using PluginAPI;
-using PluginAPI.Event;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -35,7 +34,7 @@ namespace UIIntelligentThermalSystem
         /// </summary>
         bool _OnChanging = true;
 
-        PCMMessageModule _moduleId = PCMMessageModule.MSG_MODULE_ITS;
+        PCMMessageModule _moduleId = PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin;
         string _strModuleId = "F1001";
 
         /// <summary>
@@ -330,7 +329,7 @@ namespace UIIntelligentThermalSystem
         {
             // Sends the enum name in lower case: "get_its_mode".
             String Cmd = CmdType.GET_ITS_MODE.ToString().ToLower();
-            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, PCMMessageModule.MSG_MODULE_ITS);
+            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin);
             LogHelper.WriteLog(string.Format("ITS Send Cmd {0}", Cmd));
         }
 
@@ -369,7 +368,7 @@ namespace UIIntelligentThermalSystem
             string msgData = "{\"" + _strModuleId + "\":" + itsmode + "}";
             msgData = GetMsgProtoFormat(msgData);
 
-            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, msgData, PCMMessageModule.MSG_MODULE_ITS);
+            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, msgData, PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin);
             PluginAPI.BDataMethod.clickEvent("ITS1001", "Value", everydata);
             LogHelper.WriteLog(string.Format("ITS Send Cmd {0}, bigdatamode = {1}", Cmd, everydata));
         }
@@ -384,13 +383,13 @@ namespace UIIntelligentThermalSystem
             String Cmd = "set_its";
             string msgData = "{\"" + _strModuleId + "\":4}";
             msgData = GetMsgProtoFormat(msgData);
-            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, msgData, PCMMessageModule.MSG_MODULE_ITS);
+            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, msgData, PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin);
 
             Cmd = "set_its";
             string modeCmd = "{\"" + _strModuleId + "\":4,\"check_iepmbox\":" + ((_thermalModel.Iepmbox) ? "1" : "0") + "}";
             modeCmd = GetMsgProtoFormat(modeCmd);
             PluginAPI.BDataMethod.clickEvent("ITS1002", "Value", _thermalModel.Iepmbox ? "1" : "0");
-            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, modeCmd, PCMMessageModule.MSG_MODULE_ITS);
+            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(Cmd, modeCmd, PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin);
         }
 
         private string GetMsgProtoFormat(string msgpro)

@@ -29,11 +29,11 @@ namespace UIPowerBattery
         private BatteryMode Is_play_mode;
         private string path = string.Empty;
         private bool _status = true;
-        private PCMMessageModule _moduleId = PCMMessageModule.SMARTBATTERY;
+        private PCMMessageModule _moduleId = PCMMessageModule.PcmMessageModuleSmartbattery;
         /// <summary>
-        /// The module number is zero-padded to four digits after "F", so 7 gives "F0007".
+        /// The module number is zero-padded to four digits after "F", so 1002 gives "F1002".
         /// </summary>
-        private string _strModuleId = string.Format("F{0:0000}", (int)PCMMessageModule.SMARTBATTERY);
+        private string _strModuleId = string.Format("F{0:0000}", (int)PCMMessageModule.PcmMessageModuleSmartbattery);
 
         /// <summary>
         /// Starts true so Checked events raised while the first service reply is applied are
@@ -82,6 +82,7 @@ namespace UIPowerBattery
         /// <param name="e"></param>
         private void UCPowerBattery_Unloaded(object sender, RoutedEventArgs e)
         {
+            LPCMsgHelper.Instance.SceneChanged -= Scene_SceneChanged;
         }
 
         /// <summary>
@@ -92,6 +93,7 @@ namespace UIPowerBattery
         private void UCPowerBattery_Loaded(object sender, RoutedEventArgs e)
         {
             LoadingTasks.Instance.UILoad("F1002");
+            LPCMsgHelper.Instance.SceneChanged += Scene_SceneChanged;
             // The reply comes back through SetPluginStatus, not as a return value.
             SendGetPowerBatteryModeCmd();
             StoryboardBegin(_batteryViewModel.Mode);
@@ -163,7 +165,7 @@ namespace UIPowerBattery
             {
                 radBtnQuick.Visibility = Visibility.Visible;
                 radBtnStorage.Visibility = Visibility.Visible;
-                radBtnQuick.Visibility = Visibility.Visible;
+                radBtnNight.Visibility = Visibility.Visible;
 
                 return;
             }
@@ -272,7 +274,7 @@ namespace UIPowerBattery
         private void SendGetPowerBatteryModeCmd()
         {
             // The command text is the enum name lower-cased: "get_charging_mode".
-            LPCMsgHelper.Instance.SendMsgToModule(CmdType.GET_CHARGING_MODE.ToString().ToLower(), PCMMessageModule.SMARTBATTERY);
+            LPCMsgHelper.Instance.SendMsgToModule(CmdType.GET_CHARGING_MODE.ToString().ToLower(), PCMMessageModule.PcmMessageModuleSmartbattery);
 
         }
 
@@ -304,13 +306,13 @@ namespace UIPowerBattery
                     qd = "5";
                     break;
             }
-            // qd is the code sent to the service: Normal 2, Fast 3, Care 4, Night 5. For module
-            // number 7 and Care, the two wraps give {"F0007":{"F0007":4}}.
+            // qd is the code sent to the service: Normal 2, Fast 3, Care 4, Night 5. For Care, the
+            // two wraps give {"F1002":{"F1002":4}}.
             string cmd = "{\"" + _strModuleId + "\":" + qd + "}";
 
             cmd = GetMsgProtoFormat(cmd);
 
-            LPCMsgHelper.Instance.SendMsgToModule(CmdOpera, cmd, PCMMessageModule.SMARTBATTERY);
+            LPCMsgHelper.Instance.SendMsgToModule(CmdOpera, cmd, PCMMessageModule.PcmMessageModuleSmartbattery);
 
             // The analytics value is cfg, which equals the BatteryMode number, not the qd code.
             BDataMethod.clickEvent("SBT1001", "Value", cfg);

@@ -27,6 +27,11 @@ namespace PluginAPI
             return propertyName;
         }
 
+        protected void OnPropertyChanged(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
+        }
+
         public void RaisePropertyChanged(string propertyName)
         {
             if (this.PropertyChanged != null)

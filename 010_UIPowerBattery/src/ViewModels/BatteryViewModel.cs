@@ -1,3 +1,4 @@
+using PluginAPI;
 using System;
 using UIPowerBattery.Common;
 
