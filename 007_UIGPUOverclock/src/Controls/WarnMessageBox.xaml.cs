@@ -33,6 +33,14 @@ namespace UIGPUOverclock.Controls
             cbx_NotTip.Visibility = tipVis ? Visibility.Visible : Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// True when the user has chosen "不再提示" (a stored 1): the warning is then not shown.
+        /// </summary>
+        public static bool IsNotTip()
+        {
+            return GetLocalMachineRegValue(regPath, property) == 1;
+        }
+
         //确定
         private void ConfirmBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -70,7 +78,7 @@ namespace UIGPUOverclock.Controls
         /// <param name="path">注册表子路径</param>
         /// <param name="property">注册表子路径的属性值</param>
         /// <returns></returns>
-        private int GetLocalMachineRegValue(string path, string property)
+        private static int GetLocalMachineRegValue(string path, string property)
         {
             // -1 is returned when the key or value is missing or when anything throws.
             int l = -1;
@@ -95,7 +103,7 @@ namespace UIGPUOverclock.Controls
                             {
                                 if (masoft != null)
                                 {
-                                    l = (int)xiaoxiao.GetValue(property1, l);
+                                    l = (int)masoft.GetValue(property1, l);
                                 }
                             }
                         }
