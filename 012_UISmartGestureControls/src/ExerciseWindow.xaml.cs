@@ -167,7 +167,7 @@ namespace UISmartGesture.Controls
 
         private void SendMsg(string msgcategory)
         {
-            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(msgcategory, PCMMessageModule.MD_GESTURE);
+            PluginAPI.LPCMsgHelper.Instance.SendMsgToModule(msgcategory, PCMMessageModule.PcmMessageModuleGuesterplugin);
         }
 
         private void CloseBtn_Click(object sender, RoutedEventArgs e)

@@ -64,11 +64,18 @@ namespace UISmartSceneDetection
         {
             this.PredictScene = predictScene;
 
-            // Mode starts equal to the prediction and keeps it unless something sets Mode
-            // afterwards.
+            // Mode starts equal to the prediction until the user picks a scene.
             this.Mode = predictScene;
         }
         
+
+        /// <summary>
+        /// The scene the user picks becomes Mode, which OK returns.
+        /// </summary>
+        private void Scene_Checked(object sender, RoutedEventArgs e)
+        {
+            this.Mode = (Mode)((RadioButton)sender).Tag;
+        }
 
         private void CloseBtn_Click(object sender, RoutedEventArgs e)
         {

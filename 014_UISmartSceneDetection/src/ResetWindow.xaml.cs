@@ -1,3 +1,4 @@
+using Microsoft.Win32;
 using PluginAPI;
 using System.Windows;
 using System.Windows.Controls;
@@ -41,7 +42,7 @@ namespace UISmartSceneDetection
             // unchanged.
             if (cbx_NotTip.IsChecked == true)
             {
-                RegistryCustom.SetLocalMachineRegValue(regPath, property, 1);
+                RegeditHelper.SetLocalMachineRegValue64(regPath, property, "1", RegistryValueKind.DWord);
             }
             DialogResult = true;
             Close();

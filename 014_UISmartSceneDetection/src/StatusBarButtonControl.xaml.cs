@@ -83,7 +83,7 @@ namespace UISmartSceneDetection
         }
 
         public static readonly DependencyProperty PluginIDProperty =
-           DependencyProperty.Register("PluginIDText", typeof(string), typeof(StatusBarButtonControl), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPluginIDChanged));
+           DependencyProperty.Register("PluginID", typeof(string), typeof(StatusBarButtonControl), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPluginIDChanged));
 
 
 

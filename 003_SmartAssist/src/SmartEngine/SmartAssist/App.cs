@@ -593,7 +593,8 @@ namespace SmartEngine.SmartAssist
                                 if (iuiplugin6 != null)
                                 {
                                     LogHelper.Info("set " + action + " status = " + data, new object[0]);
-                                    iuiplugin6.SetPluginStatus(data);
+                                    // The gesture is the action itself.
+                                    iuiplugin6.SetPluginStatus(action);
                                 }
                                 return;
                             }
