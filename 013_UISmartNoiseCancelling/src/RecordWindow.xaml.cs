@@ -380,6 +380,8 @@ namespace UISmartNoiseCancelling
                 recordVM.Processing = false;
                 recordVM.Succeed = false;
 
+                // The failed take is not sent again: the button now records a new one.
+                recordAganButton.Content = "重新录入";
                 recordAganButton.Visibility = Visibility.Visible;
             }
         }
@@ -395,6 +397,7 @@ namespace UISmartNoiseCancelling
             // Behaviour depends on the button text, so these strings must match the XAML Content.
             if (btn.Content.ToString() == "重新录入")
             {
+                btn.Content = "结束录入";
                 RecordTimerText.Text = "00:00:00";
                 ts = new TimeSpan(0, 0, 0);
                 recordTimer.Start();

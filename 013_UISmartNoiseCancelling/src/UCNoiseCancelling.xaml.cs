@@ -37,8 +37,8 @@ namespace UISmartNoiseCancelling
         /// LoadSetting sets it true while it writes the controls and false afterwards.
         /// </summary>
         private bool _OnChanging = true;
-        private PCMMessageModule _moduleId = PCMMessageModule.Smart_Nc_Acc_Hearset_Status;
-        private PCMMessageModule _dolbyModuleId = PCMMessageModule.DSP_Effect_Module;
+        private PCMMessageModule _moduleId = PCMMessageModule.PcmMessageModuleNoisecancelling;
+        private PCMMessageModule _dolbyModuleId = PCMMessageModule.PcmMessageModuleDolby;
         /// <summary>
         /// Formats 4006 with four digits to "F4006". This id wraps every noise-cancelling message
         /// and is the key read from the capability JSON.
@@ -402,7 +402,13 @@ namespace UISmartNoiseCancelling
                         }
                     }
                     if (mode != -1)
+                    {
                         ncVM.DolbyMode = (ActiveProfile)mode;
+                        foreach (RadioButton profile in DolbyProfilePanel.Children)
+                        {
+                            profile.IsChecked = (ActiveProfile)profile.Tag == ncVM.DolbyMode;
+                        }
+                    }
                 }
             }
             catch (Exception ex)
@@ -881,6 +887,7 @@ namespace UISmartNoiseCancelling
 
         private void DolbyRadioButton_Checked(object sender, RoutedEventArgs e)
         {
+            ncVM.DolbyMode = (ActiveProfile)((RadioButton)sender).Tag;
             sendDolbyMode();
             dolbyStoryboardBegin(true);
         }

@@ -1,4 +1,5 @@
 using NAudio.CoreAudioApi;
+using Newtonsoft.Json;
 using PluginAPI;
 using System;
 using System.Collections.Generic;
@@ -105,8 +106,9 @@ namespace UIWakeOnVoice
             var cmd = "wov_register";
             // isend is 1 only for the fifth take, e.g. {"file_path":"...","isend":1}, marking the
             // last file for the module.
-            var paramstr = "{\"file_path\":\"" + naudio.GetOutFile() + "\",\"isend\":" + (isEnd ? "1" : "0") + "}";
-            LPCMsgHelper.Instance.SendMsgToModule(cmd, paramstr, PCMMessageModule.WakeOnVoice);
+            // The path goes in as a JSON string, so its backslashes are escaped.
+            var paramstr = "{\"file_path\":" + JsonConvert.ToString(naudio.GetOutFile()) + ",\"isend\":" + (isEnd ? "1" : "0") + "}";
+            LPCMsgHelper.Instance.SendMsgToModule(cmd, paramstr, PCMMessageModule.PcmMessageModuleWakeonvoice);
             LogHelper.WriteLog("NoiseCancelling Send Cmd " + cmd);
         }
 
@@ -214,7 +216,7 @@ namespace UIWakeOnVoice
 
             LogHelper.WriteLog("send start_record to wakeonvoice plugin.");
             // The module is told to start before the first take's file is sent.
-            LPCMsgHelper.Instance.SendMsgToModule("start_record", "", PCMMessageModule.WakeOnVoice);
+            LPCMsgHelper.Instance.SendMsgToModule("start_record", "", PCMMessageModule.PcmMessageModuleWakeonvoice);
             PluginAPI.BDataMethod.clickEvent("WV0002", "Value", "2");
 
             //隐藏命令页面，显示录制界面
@@ -233,6 +235,8 @@ namespace UIWakeOnVoice
             PluginAPI.BDataMethod.clickEvent("WV0004", "0", (CurrentRecord - 1).ToString() ?? "");
 
             recordTimer.Stop();
+            // A close during the error pause must not start the retried take.
+            errorTimer.Stop();
             loaddingStory.Stop();
             naudio.StopRec();
             // Closing counts as success only once all five takes have finished.

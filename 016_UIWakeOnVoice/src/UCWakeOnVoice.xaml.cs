@@ -391,7 +391,7 @@ namespace UIWakeOnVoice
             // The tip and animation are shown before the service is told, so the UI responds even
             // if sending takes time.
             AnimationsPlay(true);
-            LPCMsgHelper.Instance.SendMsgToModule(cmd, PCMMessageModule.WovPlugin);
+            LPCMsgHelper.Instance.SendMsgToModule(cmd, PCMMessageModule.PcmMessageModuleWakeonvoice);
             LogHelper.WriteLog("send " + cmd + " to wov plugin");
             BDataMethod.clickEvent("WV0002", regabilityProperty, status);
         }

@@ -65,10 +65,13 @@ namespace UIWakeOnVoice.ViewModels
             timer.Start();
         }
         
+        /// <summary>
+        /// The file each recording is written to, %TEMP%\se_record\wov.wav.
+        /// </summary>
         public string GetOutFile()
         {
             // The file name is fixed, so each recording replaces the previous file.
-            return "wov.wav";
+            return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "se_record", "wov.wav");
         }
 
         public void StartRec()
@@ -93,7 +96,7 @@ namespace UIWakeOnVoice.ViewModels
                 {
                     Directory.CreateDirectory(tepFolder);
                 }
-                outputFilePath = System.IO.Path.Combine(tepFolder, GetOutFile());
+                outputFilePath = GetOutFile();
                 stp = 7;
                 if (File.Exists(outputFilePath))
                 {
