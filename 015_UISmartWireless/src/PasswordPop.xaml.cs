@@ -1,5 +1,4 @@
 using PluginAPI;
-using PluginAPI.Events;
 using System;
 using System.Windows;
 using System.Windows.Controls;

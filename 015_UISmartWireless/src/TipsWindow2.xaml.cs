@@ -1,5 +1,4 @@
 using PluginAPI;
-using PluginAPI.Events;
 using System.Windows;
 
 namespace UISmartWireless

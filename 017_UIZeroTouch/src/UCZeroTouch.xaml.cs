@@ -95,11 +95,13 @@ namespace UIZeroTouch
 
         private void UCZeroTouch_Unloaded(object sender, RoutedEventArgs e)
         {
+            LPCMsgHelper.Instance.SceneChanged -= Scene_SceneChanged;
             showTips.Visibility = Visibility.Collapsed;
         }
 
         private void UCZeroTouch_Loaded(object sender, RoutedEventArgs e)
         {
+            LPCMsgHelper.Instance.SceneChanged += Scene_SceneChanged;
             //先显示设定值，再根据设定值请求映射
             GetAttention();
         }
@@ -248,11 +250,11 @@ namespace UIZeroTouch
             }
         }
 
-        PCMMessageModule _attentionModuleId = PCMMessageModule.SE_MSG_MODULE_ATTENTION; // 新模块
+        PCMMessageModule _attentionModuleId = PCMMessageModule.PcmMessageModuleAttention; // 新模块
         /// <summary>
         /// Zero-pads the module number to four digits after "F"; for example, 7 would give "F0007".
         /// </summary>
-        string _strAttentionModuleId = string.Format("F{0:0000}", (UInt32)PCMMessageModule.SE_MSG_MODULE_ATTENTION);
+        string _strAttentionModuleId = string.Format("F{0:0000}", (UInt32)PCMMessageModule.PcmMessageModuleAttention);
         public bool SetPluginStatus(string status)
         {
             // Any status containing "get_attention" is parsed as the JSON settings reply. Only an
@@ -349,7 +351,7 @@ namespace UIZeroTouch
                 approchEnable = false;
 
             // Sends 2 if either box is checked. Only both unchecked sends 1.
-            LPCMsgHelper.Instance.SendMsgToModule("set_zerotouch", $"{(approchEnable ? 2 : 1)}",PCMMessageModule.SE_MSG_MODULE_ZEROTOUCH);
+            LPCMsgHelper.Instance.SendMsgToModule("set_zerotouch", $"{(approchEnable ? 2 : 1)}",PCMMessageModule.PcmMessageModuleZerotouch);
         }
         private void zerotouchmedia_MediaEnded(object sender, RoutedEventArgs e)
         {
@@ -618,8 +620,8 @@ namespace UIZeroTouch
             }
         }
         #region 注意力
-        PCMMessageModule _moduleId = PCMMessageModule.SE_MSG_MODULE_ZEROTOUCH; // 新模块
-        string _strModuleId = string.Format("F{0:0000}", (UInt32)PCMMessageModule.SE_MSG_MODULE_ZEROTOUCH);
+        PCMMessageModule _moduleId = PCMMessageModule.PcmMessageModuleZerotouch; // 新模块
+        string _strModuleId = string.Format("F{0:0000}", (UInt32)PCMMessageModule.PcmMessageModuleZerotouch);
 
         #region  get_attention
 

@@ -152,7 +152,7 @@ namespace PluginAPI
             LogHelper.WriteLog($"SendGetAbilityToService");
             return SESyncAgentHelper.Instance.SendMessage(1, "ability", null,out string response);
         }
-        public int SendMsgToModule(String msg, String msgProto, PCMMessageModule module)
+        public int SendMsgToModule(String msg, String msgProto, PCMMessageModule module = PCMMessageModule.PcmMessageModuleService)
         {
             LogHelper.WriteLog("send msg = " + msg + ", module = " + module + ", msgProto = " + msgProto);
             return SESyncAgentHelper.Instance.SendMessage((int)module, msg, msgProto,out string response);

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace SmartAssist.Common.Convert
+namespace PluginAPI
 {
     /// <summary>
     /// Negates in both directions. A null or non-bool value throws on the unboxing cast.
