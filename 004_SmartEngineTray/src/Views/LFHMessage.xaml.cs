@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Point = System.Windows.Point;
+using SmartEngineTray.Helpers;
 
 namespace SmartEngineTray.Views
 {

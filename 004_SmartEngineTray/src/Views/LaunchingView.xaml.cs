@@ -162,7 +162,7 @@ namespace SmartEngineTray.Views
                 m_is_show = false;
                 Close();
                 WinAnimation = null;
-                Helpers.GCClean.Instance.RunGCClean();
+                GCClean.Instance.RunGCClean();
             }));
         }
 

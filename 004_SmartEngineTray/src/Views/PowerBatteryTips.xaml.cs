@@ -1,7 +1,6 @@
 #region using
 
 using SmartEngineTray.Helpers;
-using SmartEngineTray.Resources.Local;
 using PluginAPI;
 using System;
 using System.Windows;
@@ -108,7 +107,7 @@ namespace SmartEngineTray.Views
             BDataMethod.clickEvent("SBT0002", "Value", Value);
             if (b)
             {
-                SetProperties.Instance.SendMsgToModule("set_battery_tray", PCMMessageModule.Power);
+                LPCMsgHelper.Instance.SendMsgToModule("set_battery_tray", PCMMessageModule.PcmMessageModuleSmartbattery);
                 LogHelper.WriteLog("Battery Send Cmd " + "set_battery_tray");
             }
         }

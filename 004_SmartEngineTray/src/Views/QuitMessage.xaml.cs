@@ -2,8 +2,6 @@
 
 using PluginAPI;
 using SmartEngineTray.Helpers;
-using SmartEngineTray.Models;
-using SmartEngineTray.Resources.Local;
 using System;
 using System.Linq;
 using System.Collections.Concurrent;

@@ -1,7 +1,5 @@
 #region using
 
-using SmartEngineTray.Resources.Local;
-using SmartEngineTray.Models;
 using PluginAPI;
 using System;
 using System.Collections.Concurrent;

@@ -12,7 +12,7 @@ namespace SmartEngineTray.Views.Controls
     /// </summary>
     public partial class SROSDView : UserControl
     {
-        public static readonly DependencyProperty OSDTextProperty = DependencyProperty.Register("OSDTitle", typeof(string), typeof(OSDView), new PropertyMetadata("智能引擎提醒您："));
+        public static readonly DependencyProperty OSDTextProperty = DependencyProperty.Register("OSDTitle", typeof(string), typeof(SROSDView), new PropertyMetadata("智能引擎提醒您："));
         bool IsShowWing;
         Storyboard fadeIn;
         Storyboard fadeOut;

@@ -15,7 +15,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PluginAPI;
 using SmartEngineTray.Helpers;
-using SmartEngineTray.Views.Dialog;
 
 namespace SmartEngineTray.Views.GPUWindows
 {
@@ -338,7 +337,7 @@ namespace SmartEngineTray.Views.GPUWindows
         {
             if (b)
             {
-                SetProperties.Instance.SendMsgToModule("set_dgpu_yes_tray", PCMMessageModule.SmartEngineGPU);
+                LPCMsgHelper.Instance.SendMsgToModule("set_dgpu_yes_tray", PCMMessageModule.PcmMessageModuleGpuOc);
                 LogHelper.WriteLog("GPU Send Cmd set_dgpu_yes_tray",350, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
             }
             else
@@ -353,7 +352,7 @@ namespace SmartEngineTray.Views.GPUWindows
 
         private void SendGetApp()
         {
-            SetProperties.Instance.SendMsgToModule("get_app_run_gpu_tray", PCMMessageModule.SmartEngineGPU);
+            LPCMsgHelper.Instance.SendMsgToModule("get_app_run_gpu_tray", PCMMessageModule.PcmMessageModuleGpuOc);
             LogHelper.WriteLog("GPU Send Cmd get_app_run_gpu_tray",365, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
         }
 

@@ -134,7 +134,7 @@ namespace SmartEngineTray.Views.Windows
             // The doubled braces are literal braces in string.Format; 2 yields {"isconnect":2}.
             // Cancel and close send 1, OK sends 2.
             string properties = string.Format("{{\"isconnect\":{0}}}", isConnect);
-            SetProperties.Instance.SendMsgToModule("connect_best_ap", properties, PCMMessageModule.SmartEngineWlan);
+            LPCMsgHelper.Instance.SendMsgToModule("connect_best_ap", properties, PCMMessageModule.PcmMessageModuleWirelessplugin);
         }
 
         private void btn_ok_Click(object sender, RoutedEventArgs e)

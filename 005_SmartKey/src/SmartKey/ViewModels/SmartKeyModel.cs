@@ -1,4 +1,4 @@
-namespace SmartEngineTray
+namespace SmartKey.ViewModels
 {
     /// <summary>
     /// Process-wide holder of the current key and scene mode settings, reached only through

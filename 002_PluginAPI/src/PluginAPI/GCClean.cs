@@ -9,7 +9,7 @@ using Microsoft.Win32;
 using System.Windows.Forms;
 using PluginAPI;
 
-namespace SmartEngineTray.Helpers
+namespace PluginAPI
 {
     public class GCClean
     {
@@ -41,7 +41,7 @@ namespace SmartEngineTray.Helpers
         /// Only the first call takes effect. Later calls with another dispatcher or icon are
         /// ignored.
         /// </summary>
-        public void GCClean_Init(Dispatcher dispatcher, NotifyIcon notifyIcon)
+        public void GCClean_Init(Dispatcher dispatcher, NotifyIcon notifyIcon = null)
         {
             if (this.timerGC == null)
             {
