@@ -12,9 +12,6 @@ namespace UIPluginProxy
     /// </summary>
     public class PluginMangerProxy : IPluginAPI
     {
-        const string regConfigPath = @"SOFTWARE\Evritra\SmartEngine\config";
-        const string regabilityProperty = "abilitycache";
-
         /// <summary>
         /// Nothing in this class assigns this field, so each forwarding member below returns its
         /// fallback (false, null or -1) unless it is set elsewhere.
@@ -222,35 +219,6 @@ namespace UIPluginProxy
             }
 
             return control;
-        }
-
-        /// <summary>
-        /// Reads the value from the 64-bit registry view even when the process runs as 32-bit;
-        /// returns null when the key or value is missing or is not a string.
-        /// </summary>
-        private string GetAbilityCache()
-        {
-            string path = regConfigPath;
-            string keyProperty = regabilityProperty;
-            RegistryKey local;
-            const RegistryView Registry64 = RegistryView.Registry64;
-            using (local = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Registry64).OpenSubKey(path))
-            {
-                try
-                {
-                    if (local != null)
-                    {
-                        return local.GetValue(keyProperty) as string;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    // A failed read is logged and treated the same as a missing value.
-                    LogHelper.WriteLog("SetLocalMachineRegValue Error:regPath=" + path + ",keyProperty=" + keyProperty + "," + ex.Message);
-                }
-            }
-
-            return null;
         }
 
         public bool DisposePlugin()

@@ -271,6 +271,8 @@ namespace PluginAPI
 
         private const string c_family_name_property = "FamilyName";
         private const string c_install_path_property = "EvritraInstallPath";
+        const string regConfigPath = @"SOFTWARE\Evritra\SmartEngine\config";
+        const string regabilityProperty = "abilitycache";
 
         public static RegeditMonitor Instance
         {
@@ -296,6 +298,43 @@ namespace PluginAPI
         public string GetEvritraInstallPath()
         {
             return get_registry_string(c_smart_engine_path, c_install_path_property,  Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+        }
+
+        /// <summary>
+        /// Reads the value from the 64-bit registry view even when the process runs as 32-bit;
+        /// returns null when the key or value is missing or is not a string.
+        /// </summary>
+        public string GetAbilityCache()
+        {
+            string path = regConfigPath;
+            string keyProperty = regabilityProperty;
+            RegistryKey local;
+            const RegistryView Registry64 = RegistryView.Registry64;
+            using (local = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Registry64).OpenSubKey(path))
+            {
+                try
+                {
+                    if (local != null)
+                    {
+                        return local.GetValue(keyProperty) as string;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A failed read is logged and treated the same as a missing value.
+                    LogHelper.WriteLog("SetLocalMachineRegValue Error:regPath=" + path + ",keyProperty=" + keyProperty + "," + ex.Message);
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Stores the service's ability list for the next start.
+        /// </summary>
+        public bool UpdateAbilityCache(string value)
+        {
+            return set_registry_string(regConfigPath, regabilityProperty, value, RegistryHive.LocalMachine, RegistryView.Registry64);
         }
         #endregion
     }

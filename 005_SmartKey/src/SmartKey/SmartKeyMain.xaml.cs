@@ -6,6 +6,7 @@ using SmartKey.UControl;
 using SmartKey.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -113,6 +114,10 @@ namespace SmartKey
             Get_dic_mod();
 
             this.DataContext = SmartKeyModel.Instance;
+
+            // The page shown is the one switch_button selects.
+            DependencyPropertyDescriptor.FromProperty(SwitchButton.SelectedIndexProperty, typeof(SwitchButton)).AddValueChanged(switch_button, (s, e) => ShowPage());
+            ShowPage();
 
             this.Loaded += SmartKeyWindow_Loaded;
             this.Unloaded += SmartKeyWindow_Unloaded;
@@ -236,7 +241,7 @@ namespace SmartKey
                     {
                         RegistryHelper.Instance.SetFirstRunReg();
                     }
-                    SetProperties.Instance.SendMsgToModule("set_first_ui_run", PCMMessageModule.PCMMessageModule_SmartKeyProcess);
+                    SetProperties.Instance.SendMsgToModule("set_first_ui_run", PCMMessageModule.PcmMessageModuleAssistSmartKey);
                 }
 
                 if (!RegistryHelper.Instance.GetSmartKeyIsFirst())
@@ -1253,7 +1258,7 @@ namespace SmartKey
                 case "11":
                     FunctionButton mic = _arr_btn[6] as FunctionButton;
                     FunctionBoolButton speaker = _arr_btn[11] as FunctionBoolButton;
-                    SetProperties.Instance.SetNoiseMode(mic.SelectionItem, speaker.IsChecked);
+                    SetProperties.Instance.SetNoiseMode(Get_microphone_mode(mic.LstText[mic.SelectionItem]), speaker.IsChecked);
                     break;
                 case "12":
                     SetProperties.Instance.SetTof(temp.IsChecked);
@@ -1383,6 +1388,15 @@ namespace SmartKey
         #endregion
 
       
+        private void ShowPage()
+        {
+            Grid[] pages = new Grid[] { grid1, grid2, grid3 };
+            for (int i = 0; i < pages.Length; i++)
+            {
+                pages[i].Visibility = i + 1 == switch_button.SelectedIndex ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+
         #region 窗体和按钮事件
         private void Border_MouseEnter(object sender, MouseEventArgs e)
         {
@@ -1479,6 +1493,7 @@ namespace SmartKey
         /// </summary>
         private void RadioSceneChange_Click(object sender, RoutedEventArgs e)
         {
+            SmartKeyModel.Instance.Mode = (Mode)((RadioButton)sender).Tag;
             // Gives Smart mode a scene to show before the first prediction arrives.
             if (SmartKeyModel.Instance.PredictScene == Mode.None)
             {
@@ -1500,6 +1515,11 @@ namespace SmartKey
 
         private void checkBox_scene_Click(object sender, RoutedEventArgs e)
         {
+            // The scene in effect is the one checked.
+            foreach (RadioButton radio in ((Panel)SmartRadioBtn.Parent).Children)
+            {
+                radio.IsChecked = (Mode)radio.Tag == SmartKeyModel.Instance.Mode;
+            }
             showTips.Visibility = Visibility.Visible;
         }
 

@@ -102,7 +102,7 @@ namespace SmartEngine.SmartKey
                     var cert = System.Security.Cryptography.X509Certificates.X509Certificate.CreateFromSignedFile(filePath);
                     if (cert != null)
                     {
-                        bool isSign = SmartKey.Security.WinTrust.WinTrust.VerifyEmbeddedSignature(filePath);
+                        bool isSign = global::Security.WinTrust.WinTrust.VerifyEmbeddedSignature(filePath);
                         if (isSign == false) return isSign;
                     }
 
@@ -129,7 +129,7 @@ namespace SmartEngine.SmartKey
                     var cert = System.Security.Cryptography.X509Certificates.X509Certificate.CreateFromSignedFile(filePath);
                     if (cert != null)
                     {
-                        bool isSign = SmartKey.Security.WinTrust.WinTrust.VerifyEmbeddedSignature(filePath);
+                        bool isSign = global::Security.WinTrust.WinTrust.VerifyEmbeddedSignature(filePath);
                         if (isSign == false) return isSign;
                     }
                 }
@@ -184,7 +184,7 @@ namespace SmartEngine.SmartKey
             PluginAPI.BDataMethod.Init();
             DisableWPFTabletSupport();
 
-            global::SmartKey.Common.SKSyncAgentHelper.Instance.RegisterClient(8, new global::SmartKey.Common.SESyncStringMsgCallBack(SeCallBack));
+            PluginAPI.SESyncAgentHelper.Instance.RegisterClient(8, new PluginAPI.SESyncStringMsgCallBack(SeCallBack));
 
 
             // The cached ability string lets the windows fill in before the agent sends its first
@@ -242,7 +242,7 @@ namespace SmartEngine.SmartKey
             }));
 
                         tsk.Start();
-            global::SmartKey.Common.GCClean.Instance.GCClean_Init(this.Dispatcher);
+            PluginAPI.GCClean.Instance.GCClean_Init(this.Dispatcher);
 
             PluginAPI.LogHelper.WriteLog("end Application_Startup");
         }

@@ -36,18 +36,18 @@ namespace SmartKey.Common
         {
             LogHelper.WriteLog($"Send To {module} msg = {msg}");
             string resp;
-            return SKSyncAgentHelper.Instance.SendMessage((int)module, msg, null, out resp);
+            return SESyncAgentHelper.Instance.SendMessage((int)module, msg, null, out resp);
         }
         public int SendMsgToModule(string msg, PCMMessageModule module,out string resp)
         {
             LogHelper.WriteLog($"Send To {module} msg = {msg}");
-            return SKSyncAgentHelper.Instance.SendMessage((int)module, msg, null, out resp);
+            return SESyncAgentHelper.Instance.SendMessage((int)module, msg, null, out resp);
         }
         public int SendMsgToModule(string msg, string msgProto, PCMMessageModule module)
         {
             LogHelper.WriteLog($"send msg = {msg}, module = {module}");
             string resp;
-            return SKSyncAgentHelper.Instance.SendMessage((int)module, msg, msgProto, out resp);
+            return SESyncAgentHelper.Instance.SendMessage((int)module, msg, msgProto, out resp);
         }
 
         /// <summary>
@@ -55,14 +55,14 @@ namespace SmartKey.Common
         /// </summary>
         public int SendMsgToModule(string msg, string msgProto, PCMMessageModule module,out string resp)
         {
-            return SKSyncAgentHelper.Instance.SendMessage((int)module, msg, msgProto, out resp);
+            return SESyncAgentHelper.Instance.SendMessage((int)module, msg, msgProto, out resp);
         }
         /// <summary>
         /// Sends the command, then always sends a second statistics report to
         /// FUNC_SMART_SCENE_STATISTICS. The report goes out even if the first send failed. Only the
         /// first send's result is returned.
         /// </summary>
-        public int SendSetMsgToModule(string msg, string msgProto, PCMMessageModule module = PCMMessageModule.FUNC_SMART_SCENE)
+        public int SendSetMsgToModule(string msg, string msgProto, PCMMessageModule module = PCMMessageModule.PcmMessageModuleGuesterplugin)
         {
             int ret = SendMsgToModule(msg, msgProto, module);
             string moduleSetState = "manual_modify";
@@ -98,7 +98,7 @@ namespace SmartKey.Common
                     "}";
             }
 
-            SendMsgToModule(moduleSetState, jsonMsg, PCMMessageModule.FUNC_SMART_SCENE_STATISTICS);
+            SendMsgToModule(moduleSetState, jsonMsg, PCMMessageModule.PcmMessageModuleSceneplugin);
             return ret;
         }
 
@@ -106,25 +106,25 @@ namespace SmartKey.Common
         {
             string msgpro = "ability";
 
-            SendMsgToModule(msgpro, PCMMessageModule.SYS_FUNC_ABILITY);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleService);
         }
         public void GetSceneStatus()
         {
             string msgpro = "get_scene_status";
 
-            SendMsgToModule(msgpro, PCMMessageModule.FUNC_SMART_SCENE_STATISTICS);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleSceneplugin);
         }
         public void GetITSStatus()
         {
             string msgpro = "get_its_mode";
 
-            SendMsgToModule(msgpro, PCMMessageModule.FUNC_ITS);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin);
         }
         public void GetNCStatus()
         {
             string msgpro = "get_nc_status";
 
-            SendMsgToModule(msgpro, PCMMessageModule.FUNC_NOISE_CANCELLATION);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleNoisecancelling);
         }
         public void SetSceneMode(Mode settingMode)
         {
@@ -162,18 +162,18 @@ namespace SmartKey.Common
 
             // The command is sent directly to the statistics module, so no extra statistics report
             // is produced.
-            SendMsgToModule(msgpro, PCMMessageModule.FUNC_SMART_SCENE_STATISTICS);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleSceneplugin);
             LogHelper.WriteLog("smart key SetSceneMode Send Cmd " + msgpro);
         }
         public void RestoreSmartScene()
         {
             string msgpro = "set_restore_smart";
-            SendMsgToModule(msgpro, PCMMessageModule.FUNC_SMART_SCENE_STATISTICS);
+            SendMsgToModule(msgpro, PCMMessageModule.PcmMessageModuleSceneplugin);
             LogHelper.WriteLog("smart key SetSceneMode Send Cmd " + msgpro);
         }
         public void SetITSMode(int ITSMode)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_ITS;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleIntelligentthermalsystemplugin;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_its";
@@ -185,7 +185,7 @@ namespace SmartKey.Common
         }
         public void SetBattery(int batteryMode)
         {
-            PCMMessageModule module = PCMMessageModule.SYS_BATTERY;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleSmartbattery;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_battery";
@@ -193,11 +193,11 @@ namespace SmartKey.Common
 
             jsonproto = GetMsgProtoFormat(moduleid, jsonproto);
             // This uses the plain send, so battery changes produce no statistics report.
-            SendMsgToModule(jsoncategory, jsonproto, PCMMessageModule.SYS_BATTERY);
+            SendMsgToModule(jsoncategory, jsonproto, PCMMessageModule.PcmMessageModuleSmartbattery);
         }
         public void SetColormanager(int mode,int color_type =1)
         {
-            PCMMessageModule module = PCMMessageModule.SYS_COLOR;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleColormanager;
             // The key is fixed at "F2003" whatever value SYS_COLOR has.
             string moduleid = $"F{2003:0000}";
 
@@ -219,7 +219,7 @@ namespace SmartKey.Common
         }
         public void SetWifiRestore(bool IsChecked)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_WLA;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleWirelessplugin;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_wl";
@@ -230,7 +230,7 @@ namespace SmartKey.Common
         }
         public void SetWifiProtection(bool protection)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_WLA;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleWirelessplugin;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_pt";
@@ -241,19 +241,19 @@ namespace SmartKey.Common
         }
         public void SetWifiAPSwitch(bool protection)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_WLA;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleWirelessplugin;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_ap";
             // The inner key is the fixed "F30014", while the outer key is the module id.
             string jsonproto = string.Format("{{\"F30014\":{0}}}", protection ? 2 : 1);
             jsonproto = GetMsgProtoFormat(moduleid, jsonproto);
-            SendSetMsgToModule(jsoncategory, jsonproto, PCMMessageModule.FUNC_WLA);
+            SendSetMsgToModule(jsoncategory, jsonproto, PCMMessageModule.PcmMessageModuleWirelessplugin);
 
         }
         public void SetNoiseMode(int MicrophoneMode, bool SpeakerMode)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_NOISE_CANCELLATION;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleNoisecancelling;
             string moduleid = $"F{(int)module:0000}";
             // The mic and speaker keys are the module id with "1" or "2" appended. For id F1234
             // they are F12341 and F12342.
@@ -270,7 +270,7 @@ namespace SmartKey.Common
         }
         public void SetDolbyMode(bool b, int dolby_mode)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_VIOCE;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleDolby;
             string moduleid = $"F{(int)module:0000}";
 
             string jsoncategory = "set_dolby";
@@ -285,22 +285,22 @@ namespace SmartKey.Common
             string category = IsChecked ? "set_pad_start" : "set_pad_stop";
             // This uses the plain send, so pad changes produce no statistics report, unlike panel
             // and tof.
-            SendMsgToModule(category, PCMMessageModule.FUNC_SMART_SCENE);
+            SendMsgToModule(category, PCMMessageModule.PcmMessageModuleGuesterplugin);
         }
         public void SetPanel(bool IsChecked)
         {
             string category = IsChecked ? "set_panel_start" : "set_panel_stop";
             // A null proto makes the statistics report carry only the category and scene mode.
-            SendSetMsgToModule(category, null, PCMMessageModule.FUNC_SMART_SCENE);
+            SendSetMsgToModule(category, null, PCMMessageModule.PcmMessageModuleGuesterplugin);
         }
         public void SetTof(bool IsChecked)
         {
             string category = IsChecked ? "set_tof_start" : "set_tof_stop";
-            SendSetMsgToModule(category, null, PCMMessageModule.FUNC_SMART_SCENE);
+            SendSetMsgToModule(category, null, PCMMessageModule.PcmMessageModuleGuesterplugin);
         }
         public void SetSR(bool Status)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_SR;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleSuperresolution;
             string moduleid = $"F{(int)module:0000}";
             string jsoncategory = "set_sr";
             string jsonproto = string.Format("{{\"{0}\":{1}}}",
@@ -311,7 +311,7 @@ namespace SmartKey.Common
         }
         public void SetFlipopen(bool IsChecked)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_FLIPC_OPEN;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleFlipopen;
             string moduleid = $"F{(int)module:0000}";
             // 开关机翻盖打开 1 功能未开启  2 功能开启
             string jsoncategory = "set_fp";
@@ -322,7 +322,7 @@ namespace SmartKey.Common
         }
         public void SetARR(int mode)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_ARR;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleAdaptiverefreshrate;
             string moduleid = $"F{(int)module:0000}"; //"F2004"
             //摄像头 1 功能未开启  2 功能开启  3 功能开启人物跟随
             string jsoncategory = "set_arr";
@@ -333,7 +333,7 @@ namespace SmartKey.Common
         }
         public void SetAttentionSwitch(bool b)
         {
-            PCMMessageModule module = PCMMessageModule.FUNC_ATTENTION_MODE;
+            PCMMessageModule module = PCMMessageModule.PcmMessageModuleAttention;
             string moduleid = $"F{(int)module:0000}";
             string jsoncategory = "set_attention_status";
             // The inner key is "status", not the module id, and the object is wrapped once under

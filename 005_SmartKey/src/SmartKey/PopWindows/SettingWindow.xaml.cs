@@ -634,7 +634,7 @@ namespace SmartKey.PopWindows
 
                 }
 
-                Icon icon = Icon.ExtractAssociatedIcon(filepath_model.FileTargetPath);
+                Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(filepath_model.FileTargetPath);
 
                 IntPtr ptr = icon.ToBitmap().GetHbitmap();
 

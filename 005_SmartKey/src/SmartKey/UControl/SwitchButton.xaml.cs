@@ -81,7 +81,7 @@ namespace SmartKey.UControl {
         /// 向上点击事件
         /// </summary>
         public static readonly RoutedEvent UpClickEvent = EventManager.RegisterRoutedEvent("UpClick",
-           RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FunctionButton));
+           RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SwitchButton));
         public event RoutedEventHandler UpClick {
             add { AddHandler(UpClickEvent, value); }
             remove { RemoveHandler(UpClickEvent, value); }
@@ -92,7 +92,7 @@ namespace SmartKey.UControl {
         /// 向下点击事件
         /// </summary>
         public static readonly RoutedEvent DownClickEvent = EventManager.RegisterRoutedEvent("DownClick",
-           RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(FunctionButton));
+           RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SwitchButton));
         public event RoutedEventHandler DownClick {
             add { AddHandler(DownClickEvent, value); }
             remove { RemoveHandler(DownClickEvent, value); }
