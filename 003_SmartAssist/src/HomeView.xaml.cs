@@ -18,7 +18,7 @@ using System.Diagnostics;
 using SmartAssist.Common.BigData;
 using System.Windows.Media.Effects;
 using System.Windows.Interop;
-using LogHelper = SmartAssist.Common.LogHelper;
+using LogHelper = PluginAPI.LogHelper;
 
 namespace SmartAssist
 {
@@ -174,7 +174,7 @@ namespace SmartAssist
 
             if (Str[Str.Length - 1].Length < 5)
             {
-                int index = modelcode.IndexOf(Str[Str.Length - 1]);
+                int index = modelcode.LastIndexOf('.') + 1;
                 modelcode = modelcode.Insert(index, "0");
             }
             showVersion.Text = "版本号：" + modelcode;
@@ -186,7 +186,7 @@ namespace SmartAssist
             if (isFirstOpen == 2)  // 从图标打开界面
             {
                 this.ShowInTaskbar = true;
-                LPCMsgHelper.Instance.SendMsgToModule("reset_color_settings", PCMMessageModule.MODULE_LRC);
+                LPCMsgHelper.Instance.SendMsgToModule("reset_color_settings", PCMMessageModule.PcmMessageModuleColormanager);
                 double runtime = (DateTime.Now - AppTimeTool.Instance.AppStartupTime).TotalSeconds;
                 BigDataMethod.showEvent(HomeViewBigData.S主界面打开, "F0001", runtime.ToString());
                 LogHelper.WriteLog(string.Format("Application startup open time: {0}s", runtime));
@@ -748,14 +748,14 @@ namespace SmartAssist
             // The handler is detached before resizing. Changing Width, Height and ScaleValue
             // resizes MainGrid, and running again would multiply the size by 10 once more.
             this.MainGrid.SizeChanged -= new SizeChangedEventHandler(this.MainGrid_SizeChanged);
-            double scaleValue = SmartAssist.Common.AssistTool.GetScaleValue(this);
+            double scaleValue = PluginAPI.AssistTool.GetScaleValue(this);
             // The factor 10 undoes the 0.1 shrink from the start-mode constructor. For example,
             // 1000 x 640 is shrunk to 100 x 64, and with a scale of 1.5 it becomes 1500 x 960.
             this.MinWidth = this.Width * 10 * scaleValue;
             this.MinHeight = this.Height * 10 * scaleValue;
             this.Width = this.MinWidth;
             this.Height = this.MinHeight;
-            SmartAssist.Common.AssistTool.SetWindowLocationInScreen(this);
+            PluginAPI.AssistTool.SetWindowLocationInScreen(this);
 
             // NaN becomes 1.0, and anything below 0.1 is raised to 0.1.
             ScaleValue = (double)OnCoerceScaleValue(MainWindow, scaleValue);
@@ -864,7 +864,7 @@ namespace SmartAssist
             }
             // Records the same startup event and time as an icon start, measured in seconds since
             // app startup.
-            LPCMsgHelper.Instance.SendMsgToModule("reset_color_settings", PCMMessageModule.MODULE_LRC);
+            LPCMsgHelper.Instance.SendMsgToModule("reset_color_settings", PCMMessageModule.PcmMessageModuleColormanager);
             var runtime = (DateTime.Now - AppTimeTool.Instance.AppStartupTime).TotalSeconds;
             BigDataMethod.showEvent(HomeViewBigData.S主界面打开, "F0001", runtime.ToString());
             LogHelper.WriteLog(string.Format("Application startup open time: {0}s", runtime));

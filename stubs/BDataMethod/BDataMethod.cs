@@ -16,7 +16,7 @@ namespace PluginAPI
         {
         }
 
-        public static void showEvent(string id)
+        public static void showEvent(string id, string key = null, string value = null)
         {
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PluginAPI;
 using System.Runtime.InteropServices;
 using System.Text;
 

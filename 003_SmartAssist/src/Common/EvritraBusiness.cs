@@ -9,6 +9,7 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Text;
 using System.Windows;
+using PluginAPI;
 
 #endregion using...
 

@@ -194,6 +194,7 @@ namespace SmartAssist.UIConfig
             }
         }
 
+        [XmlIgnore]
         public UIElement UIControl
         {
             get

@@ -6,6 +6,7 @@ using System.Timers;
 using System.Windows.Threading;
 using SmartAssist.ViewModels;
 using SmartAssist.Common;
+using PluginAPI;
 
 namespace SmartAssist.View
 {
@@ -89,7 +90,7 @@ namespace SmartAssist.View
             this.Loaded += LaunchingView_Loaded;
             ExitLaunching = (p) =>
             {
-                SmartAssist.Common.LogHelper.WriteLog(string.Format("UI Loading time: {0}", DateTime.Now - t));
+                PluginAPI.LogHelper.WriteLog(string.Format("UI Loading time: {0}", DateTime.Now - t));
                 this.isLoadedUI = true;
                 // ExitStory2 has no Completed handler, so once the icon move has started nothing
                 // else would begin the fade. In earlier stages the next Completed handler sees
@@ -114,7 +115,7 @@ namespace SmartAssist.View
             this.Dispatcher.Invoke(new Action(() =>
 
             {
-                SmartAssist.Common.LogHelper.WriteLog("LaunchingViewClose");
+                PluginAPI.LogHelper.WriteLog("LaunchingViewClose");
                 System.Threading.Thread.Sleep(500);
                 exitStory3.Begin();
             }));

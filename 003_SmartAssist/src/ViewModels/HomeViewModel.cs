@@ -46,7 +46,7 @@ namespace SmartAssist.ViewModels
 
         internal void ApplicationQuit()
         {
-            SmartAssist.Common.LogHelper.WriteLog("ApplicationQuit GameSettingOver");
+            PluginAPI.LogHelper.WriteLog("ApplicationQuit GameSettingOver");
 
             if (System.Windows.Application.Current != null)
                 System.Windows.Application.Current.Shutdown();

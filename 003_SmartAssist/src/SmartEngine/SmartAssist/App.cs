@@ -222,6 +222,8 @@ namespace SmartEngine.SmartAssist
 
                 RegistryHelper.Instance.SetCurrentUserInt();
                 EvritraBusiness.GetInstance().SaveConfigIml("commandLine", Environment.CommandLine);
+                // As below: the elevated copy must not find "SmartAssist" held.
+                mutex.Dispose();
                 CallServiceRunSelf();
                 Environment.Exit(0);
                 return;
@@ -335,7 +337,7 @@ namespace SmartEngine.SmartAssist
             // callback.
             if (!string.IsNullOrEmpty(abilityCache))
             {
-                HomeView.homeview = new HomeView(isBackgroundLoad: 2);
+                HomeView.homeview = new HomeView(is_first_open: 2);
                 GetCacheHostPluginResult(abilityCache);
                 HomeView.homeview.Show();
                 if (IsTrayStart)
@@ -750,8 +752,9 @@ namespace SmartEngine.SmartAssist
                         LogHelper.WriteLog($"plugin = {v}; ability = {v2}; abilitys = {text2}");
                         UIConfig.ControlManager.Instance.AddAbility(v, v2, text2);
                         var iuiplugin = UIConfig.ControlManager.Instance.GetUIPlugin(v);
-                        // Only F4004, F3002 and F2003 receive the items text as capability.
-                        if (iuiplugin != null && (v == "F4004" || v == "F3002" || v == "F2003"))
+                        // The panels that show their state from the items text receive it as
+                        // capability.
+                        if (iuiplugin != null && (v == "F4004" || v == "F3002" || v == "F2003" || v == "F2001" || v == "F2004" || v == "F4002" || v == "F4007"))
                         {
                             iuiplugin.SetCapability(text2);
                         }
@@ -867,8 +870,15 @@ namespace SmartEngine.SmartAssist
             return flag;
         }
 
+        /// <summary>
+        /// A later "SmartAssist.exe UNINSTALL": this instance resets the panels as its own
+        /// uninstall check does, tells the service and exits.
+        /// </summary>
         private void UnstallSmartEngine()
         {
+            UIConfig.ControlManager.Instance.ResetControl();
+            SetProperties.Instance.UIClose();
+            Environment.Exit(0);
         }
 
         //处理应用启动前的启动页面

@@ -1,0 +1,50 @@
+using System.Reflection;
+using PluginAPI;
+using SmartAssist.Common;
+using Xunit;
+
+namespace SmartEngine.Tests
+{
+    public class SmartAssistTests
+    {
+        private static string[] CmdSplit(string commandLine)
+        {
+            return (string[])typeof(EvritraBusiness).GetMethod("CmdSplit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { commandLine });
+        }
+
+        [Fact]
+        public void SavedCommandLineIsReplayedWithItsQuotedPath()
+        {
+            string commandLine = "\"C:\\Program Files\\Evritra\\SmartAssist.exe\" /servicerun PAGE=F30012";
+            EvritraBusiness.GetInstance().SaveConfigIml("commandLine", commandLine);
+
+            string[] args = CmdSplit(EvritraBusiness.GetInstance().GetConfigImlStr("commandLine", ""));
+
+            Assert.Equal(new[] { "\"C:\\Program Files\\Evritra\\SmartAssist.exe\"", "/servicerun", "PAGE=F30012" }, args);
+            Assert.Equal(new[] { "C:\\Evritra\\SmartAssist.exe" }, CmdSplit("C:\\Evritra\\SmartAssist.exe"));
+        }
+
+        [Fact]
+        public void AgreementAndAbilityCacheAreKept()
+        {
+            EvritraBusiness.GetInstance().SetRegeditValue(@"SOFTWARE\Evritra\SmartEngine\Configs\", "user_agreement", 0, Microsoft.Win32.Registry.CurrentUser);
+            Assert.False(RegistryHelper.Instance.GetCurrentUserInt());
+            RegistryHelper.Instance.SetCurrentUserInt();
+            Assert.True(RegistryHelper.Instance.GetCurrentUserInt());
+
+            string ability = "[{\"ability\":1,\"id\":\"F0900\",\"items\":{\"F0900\":2}}]";
+            RegistryHelper.Instance.UpdateAbilityCache(ability);
+            Assert.Equal(ability, RegistryHelper.Instance.GetAbilityCache());
+        }
+
+        [Fact]
+        public void PageCommandReachesTheRunningInstance()
+        {
+            var running = new AgentModule(PCMMessageModule.PcmMessageModuleAssist);
+
+            SetProperties.Instance.HomeCmd("PAGE=F4008");
+
+            Assert.Equal(new[] { "homeCmd", "PAGE=F4008" }, running.Received[0]);
+        }
+    }
+}
