@@ -32,9 +32,9 @@ namespace SmartAssist.UIConfig
         }
 
         /// <summary>
-        /// Each feature's ability (1 supported) and its items, as the service reported them.
+        /// Each feature's ability (1 supported), as the service reported it.
         /// </summary>
-        private Dictionary<string, KeyValuePair<int, string>> abilities = new Dictionary<string, KeyValuePair<int, string>>();
+        private Dictionary<string, int> abilities = new Dictionary<string, int>();
 
         private List<ControlInfo> configControls;
 
@@ -61,7 +61,7 @@ namespace SmartAssist.UIConfig
 
         public void AddAbility(string id, int ability, string items)
         {
-            abilities[id] = new KeyValuePair<int, string>(ability, items);
+            abilities[id] = ability;
         }
 
         public void GetUIPlugins_Startup()
@@ -86,8 +86,8 @@ namespace SmartAssist.UIConfig
         private bool IsSupported(ControlInfo info)
         {
             List<string> ids = info.PluginId ?? new List<string> { info.ControlID };
-            KeyValuePair<int, string> ability;
-            if (ids.Any(id => abilities.TryGetValue(id, out ability) && ability.Key == 1))
+            int ability;
+            if (ids.Any(id => abilities.TryGetValue(id, out ability) && ability == 1))
             {
                 return true;
             }
