@@ -43,8 +43,10 @@ namespace SmartEngineTray
         {
             LogHelper.InitLog("SmartEngineTray_Log");
             bool createdNew;
+            // SmartAssist holds "SmartEngineTray" too while it runs, so only another tray
+            // process means a tray is running.
             _mutex = new Mutex(true, "SmartEngineTray", out createdNew);
-            if (!createdNew)
+            if (!createdNew && Process.GetProcessesByName("SmartEngineTray").Length > 1)
             {
                 LogHelper.WriteLog("SmartEngineTray is running");
                 Shutdown();
@@ -122,14 +124,16 @@ namespace SmartEngineTray
         }
 
         /// <summary>
-        /// Starts SmartAssist from the tray (a running one shows its window) behind the splash.
+        /// Starts SmartAssist from the tray (a running one shows its window and sends no "stop"),
+        /// behind the splash only when it is not running yet.
         /// </summary>
         private void ShowHome()
         {
             try
             {
+                bool running = Process.GetProcessesByName("SmartAssist").Length > 0;
                 Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartAssist.exe"), "TrayStartUp");
-                if (LaunchingView.WinAnimation == null)
+                if (!running && LaunchingView.WinAnimation == null)
                 {
                     LaunchingView.WinAnimation = new LaunchingView();
                     LaunchingView.WinAnimation.Show();

@@ -101,8 +101,8 @@ namespace SmartEngineTray.Views
         }
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
-            // A closed WPF window cannot be shown again, so asking again needs a new QuitMessage.
-            Close();
+            // Hidden, as when focus leaves it, so the tray's "quit" can show it again.
+            Hide();
         }
         /// <summary>
         /// if user want to move windows. it can be act by doing mouse button down on the gird.
