@@ -181,6 +181,14 @@ namespace SmartAssist
 
             showCurrentVersion.Text = "已最新  " + modelcode;
 
+            // The settings panel opens with the stored settings.
+            Models.SettingInfo setting = HomeViewModel.Instance.SettingInterface;
+            showSmartEngine.IsChecked = setting.IsBootUp;
+            autoupdate.IsChecked = setting.IsAutoUpdate;
+            remindUpdate.IsChecked = !setting.IsAutoUpdate;
+            reminder.IsChecked = setting.IsReminder;
+            participation.IsChecked = setting.IsParticipation;
+
             // Start value 2 shows the window at once and records the time since app startup.
             // Values 0 and 1 wait for plugins first.
             if (isFirstOpen == 2)  // 从图标打开界面
@@ -570,6 +578,7 @@ namespace SmartAssist
         private void showSmartEngine_Click(object sender, RoutedEventArgs e)
         {
             bool open = showSmartEngine.IsChecked == true;
+            EvritraBusiness.GetInstance().SetRegeditSettingValue("bootup", open ? 1 : 0);
             Common.BigData.BigDataMethod.clickEvent(HomeViewBigData.C设置设置中心, "1", open ? "1" : "0");
         }
 
@@ -607,6 +616,7 @@ namespace SmartAssist
             // Both update-mode radio buttons use this handler, and it always reads the autoupdate
             // button. Note that the reported value is "0" when auto update is checked.
             bool open = autoupdate.IsChecked == true;
+            EvritraBusiness.GetInstance().SetRegeditSettingValue("autoupdate", open ? 1 : 0);
             Common.BigData.BigDataMethod.clickEvent(HomeViewBigData.C设置设置中心, "2", open ? "0" : "1");
         }
 
@@ -618,12 +628,14 @@ namespace SmartAssist
         private void reminder_Click(object sender, RoutedEventArgs e)
         {
             bool open = reminder.IsChecked == true;
+            EvritraBusiness.GetInstance().SetRegeditSettingValue("reminder", open ? 1 : 0);
             Common.BigData.BigDataMethod.clickEvent(HomeViewBigData.C设置设置中心, "3", open ? "1" : "0");
         }
         
         private void participation_Click(object sender, RoutedEventArgs e)
         {
             bool open = participation.IsChecked == true;
+            EvritraBusiness.GetInstance().SetRegeditSettingValue("participation", open ? 1 : 0);
             Common.BigData.BigDataMethod.clickEvent(HomeViewBigData.C设置设置中心, "4", open ? "1" : "0");
         }
         string cmd = "EvritraSmartWireless_swpqpy3wrt1mj!WFSR";

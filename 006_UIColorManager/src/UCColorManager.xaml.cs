@@ -65,16 +65,16 @@ namespace UIColorManager
         }
 
         /// <summary>
-        /// The items of F2003: the current mode (0 unsupported, 2-5) and colortype; without a
-        /// colortype all four modes are offered.
+        /// The ability entry of F2003: the current mode in its items (0 unsupported, 2-5) and its
+        /// colortype; without a colortype all four modes are offered.
         /// </summary>
         public void SetCapability(string abilityStr)
         {
             try
             {
-                JObject items = JObject.Parse(abilityStr);
-                int mode = items.Value<int?>(_strModuleId) ?? 0;
-                _colorType = items.Value<int?>("colortype") ?? 1;
+                JObject entry = JObject.Parse(abilityStr);
+                int mode = entry["items"]?.Value<int?>(_strModuleId) ?? 0;
+                _colorType = entry.Value<int?>("colortype") ?? 1;
                 Visibility fourModes = _colorType == 2 ? Visibility.Collapsed : Visibility.Visible;
                 DefaultBtn.Visibility = fourModes;
                 AdobeBtn.Visibility = fourModes;

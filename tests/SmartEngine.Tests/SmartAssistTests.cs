@@ -38,6 +38,15 @@ namespace SmartEngine.Tests
         }
 
         [Fact]
+        public void SettingSavedIsTheOneReadAtTheNextStart()
+        {
+            // As the settings panel saves a choice and HomeViewModel reads it (default 1).
+            EvritraBusiness.GetInstance().SetRegeditSettingValue("autoupdate", 0);
+
+            Assert.Equal(0, EvritraBusiness.GetInstance().GetRegediSettingtValue("autoupdate", 1));
+        }
+
+        [Fact]
         public void PageCommandReachesTheRunningInstance()
         {
             var running = new AgentModule(PCMMessageModule.PcmMessageModuleAssist);

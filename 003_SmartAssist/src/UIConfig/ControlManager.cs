@@ -71,11 +71,14 @@ namespace SmartAssist.UIConfig
 
         /// <summary>
         /// A new menu list, in the configuration's order, of the features the service supports
-        /// (PureSight and XPower also on the machines the whitelist names).
+        /// (PureSight and XPower also on the machines the whitelist names). Each entry carries
+        /// its panel, so a page opened by command finds it before the entry is clicked.
         /// </summary>
         public void GetUIPlugins()
         {
-            HomeViewModel.Instance.HomeViewPlugin = configControls.Where(IsSupported).ToList();
+            List<ControlInfo> plugins = configControls.Where(IsSupported).ToList();
+            plugins.ForEach(LazyInitUIControl);
+            HomeViewModel.Instance.HomeViewPlugin = plugins;
         }
 
         /// <summary>
@@ -114,7 +117,7 @@ namespace SmartAssist.UIConfig
         }
 
         /// <summary>
-        /// Uninstall: the panels built so far that keep something to undo reset it.
+        /// Uninstall: the menu's panels that keep something to undo reset it.
         /// </summary>
         public void ResetControl()
         {

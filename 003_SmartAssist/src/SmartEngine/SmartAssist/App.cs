@@ -753,10 +753,10 @@ namespace SmartEngine.SmartAssist
                         UIConfig.ControlManager.Instance.AddAbility(v, v2, text2);
                         var iuiplugin = UIConfig.ControlManager.Instance.GetUIPlugin(v);
                         // The panels that show their state from the items text receive it as
-                        // capability.
+                        // capability; the colour panel the whole entry, for its colortype.
                         if (iuiplugin != null && (v == "F4004" || v == "F3002" || v == "F2003" || v == "F2001" || v == "F2004" || v == "F4002" || v == "F4007"))
                         {
-                            iuiplugin.SetCapability(text2);
+                            iuiplugin.SetCapability(v == "F2003" ? jwearther.ToString() : text2);
                         }
                     }
                     // This uses the non-short-circuit "|", so all three flags are read. The menu
