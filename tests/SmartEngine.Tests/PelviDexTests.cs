@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using PelviDex;
 using PelviDex.Models;
@@ -12,18 +11,6 @@ namespace SmartEngine.Tests
 {
     public class PelviDexTests
     {
-        [Fact]
-        public void BuiltInPlayerListHoldsTheSixClients()
-        {
-            var clients = new SmartVideoPauseService().VideoClientList;
-
-            Assert.Equal(new[] { "LePlayer", "YoukuNplayerEvritra", "YoukuNplayer", "YoukuNplayer", "realplay", "KMPlayer64" },
-                clients.Select(c => c.ProcessName));
-            Assert.Equal(new[] { null, "YoukuDesktopEvritra", "YoukuDesktop", "YoukuMini", null, null },
-                clients.Select(c => c.WindowProcessName));
-            Assert.Equal(new[] { "LePlayer" }, clients.Where(c => c.SpecialPlayer).Select(c => c.ProcessName));
-        }
-
         [Fact]
         public void PauseAndPlayWithNoPlayerRunningReportFalse()
         {

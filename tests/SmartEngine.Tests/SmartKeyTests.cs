@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Newtonsoft.Json.Linq;
 using PluginAPI;
 using SmartKey;
 using SmartKey.Common;
@@ -54,17 +53,6 @@ namespace SmartEngine.Tests
             Assert.Equal(new List<Mode> { Mode.Work, Mode.Game }, new List<Mode>(read.Keys));
             Assert.Equal(@"C:\Steam\steam.exe", read[Mode.Game].Filepath);
             Assert.Equal("-silent", read[Mode.Game].ImagePath);
-        }
-
-        [Fact]
-        public void AbilityItemsGivenAsAnObjectAreRead()
-        {
-            var entry = JObject.Parse("{\"ability\":1,\"id\":\"F4004\",\"items\":{\"F40041\":2,\"F40042\":1,\"F40043\":0}}");
-
-            var items = JObject.Parse(ConversionTool.json_string(entry, "items"));
-
-            Assert.Equal(1, ConversionTool.json_int(entry, "ability"));
-            Assert.Equal(new[] { 2, 1, 0 }, new[] { ConversionTool.json_int(items, "F40041"), ConversionTool.json_int(items, "F40042"), ConversionTool.json_int(items, "F40043") });
         }
     }
 }

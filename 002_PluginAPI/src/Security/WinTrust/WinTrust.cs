@@ -33,7 +33,7 @@ namespace Security.WinTrust
 			public WinTrustDataStateAction StateAction = WinTrustDataStateAction.Ignore;
 			public IntPtr StateData = IntPtr.Zero;
 			public IntPtr URLReference = IntPtr.Zero;
-			public uint ProvFlags = 0x00000010; // WTD_SAFER_FLAG
+			public uint ProvFlags = 0x00000100; // WTD_SAFER_FLAG
 			public WinTrustDataUIContext UIContext = WinTrustDataUIContext.Execute;
 		}
 
