@@ -8,6 +8,7 @@ using SmartEngineTray.Views.Windows;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -44,9 +45,10 @@ namespace SmartEngineTray
             LogHelper.InitLog("SmartEngineTray_Log");
             bool createdNew;
             // SmartAssist holds "SmartEngineTray" too while it runs, so only another tray
-            // process means a tray is running.
+            // process in this session (as the mutex is per session) means a tray is running.
             _mutex = new Mutex(true, "SmartEngineTray", out createdNew);
-            if (!createdNew && Process.GetProcessesByName("SmartEngineTray").Length > 1)
+            int session = Process.GetCurrentProcess().SessionId;
+            if (!createdNew && Process.GetProcessesByName("SmartEngineTray").Count(p => p.SessionId == session) > 1)
             {
                 LogHelper.WriteLog("SmartEngineTray is running");
                 Shutdown();
@@ -125,13 +127,15 @@ namespace SmartEngineTray
 
         /// <summary>
         /// Starts SmartAssist from the tray (a running one shows its window and sends no "stop"),
-        /// behind the splash only when it is not running yet.
+        /// behind the splash only when its "SmartAssist" mutex is not there yet; a copy that hands
+        /// its start on to the tray has let it go.
         /// </summary>
         private void ShowHome()
         {
             try
             {
-                bool running = Process.GetProcessesByName("SmartAssist").Length > 0;
+                bool running = Mutex.TryOpenExisting("SmartAssist", out Mutex assist);
+                assist?.Dispose();
                 Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartAssist.exe"), "TrayStartUp");
                 if (!running && LaunchingView.WinAnimation == null)
                 {
