@@ -28,8 +28,9 @@ namespace SmartEngine.Tests
         private void OnMessage(string action, string data, ref StringBuilder response)
         {
             Received.Add(new[] { action, data });
+            // As the callback contract says, the reply is written into the builder handed over.
             if (Reply != null)
-                response = new StringBuilder(Reply);
+                response.Append(Reply);
         }
     }
 
@@ -88,7 +89,30 @@ namespace SmartEngine.Tests
             Assert.Equal("swrepair", wireless.Received[0][0]);
             Assert.Equal("{\"status\":1}", resp);
 
+            // Text beyond ASCII goes both ways as UTF-8.
+            wireless.Reply = "{\"name\":\"Café 书房\"}";
+            Assert.Equal(0, LPCMsgHelper.Instance.SendMsgToModule("set_name", "{\"name\":\"Café 书房\"}", PCMMessageModule.PcmMessageModuleWirelessplugin, out resp));
+            Assert.Equal(new[] { "set_name", "{\"name\":\"Café 书房\"}" }, wireless.Received[1]);
+            Assert.Equal(wireless.Reply, resp);
+
             Assert.NotEqual(0, LPCMsgHelper.Instance.SendGetAbilityToService());
+        }
+
+        [Fact]
+        public void LoadedDllIsHashed()
+        {
+            string path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(path, "abc");
+            try
+            {
+                // The loader keeps a loaded DLL open for reading and lets nobody write to it.
+                using (new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                    Assert.Equal("900150983cd24fb0d6963f7d28e17f72", SECheckDll.Instance.GetMD5HashFromFile(path));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
         }
 
         [Fact]

@@ -49,11 +49,20 @@ namespace SmartEngine.Tests
         [Fact]
         public void PageCommandReachesTheRunningInstance()
         {
-            var running = new AgentModule(PCMMessageModule.PcmMessageModuleAssist);
+            // The running SmartAssist registers as module 6 through its own agent helper.
+            var received = new System.Collections.Generic.List<string[]>();
+            SESyncStringMsgCallBack callback = (string action, string data, ref System.Text.StringBuilder sb) =>
+            {
+                received.Add(new[] { action, data });
+                sb.Append("ok");
+            };
+            Assert.Equal(0, AssistSyncAgentHelper.Instance.RegisterClient((int)PCMMessageModule.PcmMessageModuleAssist, callback));
 
             SetProperties.Instance.HomeCmd("PAGE=F4008");
 
-            Assert.Equal(new[] { "homeCmd", "PAGE=F4008" }, running.Received[0]);
+            Assert.Equal(new[] { "homeCmd", "PAGE=F4008" }, received[0]);
+            Assert.Equal(0, LPCMsgHelper.Instance.SendMsgToModule("homeCmd", "PAGE=F4008", PCMMessageModule.PcmMessageModuleAssist, out string resp));
+            Assert.Equal("ok", resp);
         }
     }
 }

@@ -175,6 +175,7 @@ namespace PelviDex.Monitor
                 }
                 catch (Exception ex)
                 {
+                    LogHelper.WriteLog("HPDMonitor RegNotify Error: " + ex.Message);
                 }
                 finally
                 {
@@ -281,7 +282,7 @@ namespace PelviDex.Monitor
             }
             catch (Exception ex)
             {
-
+                LogHelper.WriteLog("HPDMonitor PresentDetectedHandler Error: " + ex.Message);
             }
 
         }

@@ -19,6 +19,7 @@ namespace PluginAPI
             Graphics graphics = Graphics.FromHwnd(new System.Windows.Interop.WindowInteropHelper(windows).Handle);
             Double dpix = graphics.DpiX / (double)DpiPercent;
             Double dpiy = graphics.DpiY / (double)DpiPercent;
+            graphics.Dispose();
 
             LogHelper.WriteLog($"缩放比 dpix: {dpix}  dpiy: {dpiy}");
 

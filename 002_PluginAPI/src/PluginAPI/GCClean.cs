@@ -88,7 +88,8 @@ namespace PluginAPI
 
                 System.GC.Collect();
                 // Passing -1 for both sizes asks Windows to trim the process working set.
-                SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle.ToInt32(), -1, -1);
+                using (Process current = Process.GetCurrentProcess())
+                    SetProcessWorkingSetSize(current.Handle.ToInt32(), -1, -1);
             }
             catch (Exception ex)
             {

@@ -67,7 +67,9 @@ namespace PluginAPI
                         count++;
                     }
                     LPCMsgHelper.Instance.SendMsgToModule("tryresethost", PCMMessageModule.PcmMessageModuleService);
+                    _loading_thread = null;
                 });
+                _loading_thread.IsBackground = true;
                 _loading_thread.Start();
             }
 

@@ -181,7 +181,7 @@ namespace PluginAPI
                     }
                     else
                     {
-                        baseKey.CreateSubKey(regPath);
+                        baseKey.CreateSubKey(regPath)?.Dispose();
                         using (RegistryKey setkey = baseKey.OpenSubKey(regPath, true))
                         {
                             setkey.SetValue(keyProperty, value, RegistryValueKind.DWord);
@@ -244,7 +244,7 @@ namespace PluginAPI
                     }
                     else
                     {
-                        baseKey.CreateSubKey(regPath);
+                        baseKey.CreateSubKey(regPath)?.Dispose();
                         using (RegistryKey setkey = baseKey.OpenSubKey(regPath, true))
                         {
                             setkey.SetValue(keyProperty, value, RegistryValueKind.String);

@@ -40,7 +40,7 @@ namespace PluginAPI
                 filePath = GetVersion();
                 if (File.Exists(filePath))
                 {
-                    using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate))
+                    using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
                         bf.Binder = new ByteArrayOnlyBinder();
@@ -103,7 +103,7 @@ namespace PluginAPI
 
             try
             {
-                if ((string.IsNullOrEmpty(filePath)) && is_hash_set)
+                if ((!string.IsNullOrEmpty(filePath)) && is_hash_set)
                 {
                     byte splitStr = (byte)4;
                     List<byte> bytes = new List<byte>();
@@ -147,7 +147,7 @@ namespace PluginAPI
             {
                 end = strArray[strArray.Length - 2];
             }
-            return evritraInstallPath + "wvt_" + end;
+            return Path.Combine(evritraInstallPath, "wvt_" + end);
         }
 
         private bool CheckOneDll(string name, string path)
@@ -209,7 +209,7 @@ namespace PluginAPI
 
         public string GetMD5HashFromFile(string fileName)
         {
-            using (FileStream file = new FileStream(fileName, FileMode.Open))
+            using (FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);

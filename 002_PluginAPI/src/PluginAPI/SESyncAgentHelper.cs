@@ -17,7 +17,7 @@ namespace PluginAPI
         private static extern int se_syn_register(int module, fnSyncChrCallBack synccallback, fnSyncChrDelResp delcallback);
 
         [DllImport("SEAgent.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        private static extern int se_syn_send(int module, byte[] action, byte[] data, StringBuilder response, int resplength);
+        private static extern int se_syn_send(int module, byte[] action, byte[] data, byte[] response, int resplength);
 
         [DllImport("SEAgent.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern int se_msg_close();
@@ -90,17 +90,14 @@ namespace PluginAPI
             if (Marshal.ReadByte(ptr) == 0)
                 return string.Empty;
 
-            string decodeStr = Marshal.PtrToStringAuto(ptr);
-            byte[] arrBytes = System.Text.Encoding.Unicode.GetBytes(decodeStr);
+            // The agent hands over UTF-8 bytes up to a terminating zero.
             int decodeLength = 0;
-            foreach (var b in arrBytes)
+            while (Marshal.ReadByte(ptr, decodeLength) != 0)
             {
-                if (b == '\0')
-                {
-                    break;
-                }
                 decodeLength++;
             }
+            byte[] arrBytes = new byte[decodeLength];
+            Marshal.Copy(ptr, arrBytes, 0, decodeLength);
             return Encoding.UTF8.GetString(arrBytes, 0, decodeLength);
         }
 
@@ -127,9 +124,9 @@ namespace PluginAPI
                     }
                     else
                     {
-                        StringBuilder response = null;
+                        StringBuilder response = new StringBuilder();
                         g_instance._stringCallback(actionString, dataString, ref response);
-                        if (response != null)
+                        if (response != null && response.Length > 0)
                         {
                             byte[] resultBytes = Encoding.UTF8.GetBytes(response.ToString());
                             IntPtr respPtr = Marshal.AllocHGlobal(resultBytes.Length + 1);
@@ -177,11 +174,12 @@ namespace PluginAPI
                     if (string.IsNullOrEmpty(data) == false)
                         dataBytes = Encoding.UTF8.GetBytes(data + "\0");
 
-                    StringBuilder respData = new StringBuilder();
-                    respData.Capacity = 2048;
+                    // The reply comes back as UTF-8 bytes up to a terminating zero.
+                    byte[] respData = new byte[2048];
 
-                    int ret = se_syn_send(module, actionByte, dataBytes, respData, respData.Capacity);
-                    resp = respData.ToString();
+                    int ret = se_syn_send(module, actionByte, dataBytes, respData, respData.Length);
+                    int respLength = Array.IndexOf(respData, (byte)0);
+                    resp = Encoding.UTF8.GetString(respData, 0, respLength < 0 ? respData.Length : respLength);
                     return ret;
                 }
             }

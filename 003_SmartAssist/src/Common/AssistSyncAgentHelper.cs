@@ -31,7 +31,7 @@ namespace SmartAssist.Common
         private static extern int se_syn_register(int module, fnSyncChrCallBack synccallback, fnSyncChrDelResp delcallback);
 
         [DllImport("SEAgent.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int se_syn_send(int module, byte[] action, byte[] data, StringBuilder response, int resplength);
+        private static extern int se_syn_send(int module, byte[] action, byte[] data, byte[] response, int resplength);
 
         [DllImport("SEAgent.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern int se_msg_close();
@@ -221,9 +221,9 @@ namespace SmartAssist.Common
                     }
                     else
                     {
-                        StringBuilder response = null;
+                        StringBuilder response = new StringBuilder();
                         g_instance._stringCallback.Invoke(recvAction, recvData, ref response);
-                        if (response != null)
+                        if (response != null && response.Length > 0)
                         {
                             byte[] dataByteArray = Encoding.UTF8.GetBytes(response.ToString());
                             // One extra byte holds the terminating zero written two lines below.
@@ -283,16 +283,17 @@ namespace SmartAssist.Common
 
                 if (!string.IsNullOrEmpty(action))
                 {
-                    byte[] actionBytes = Encoding.UTF8.GetBytes(action);
+                    // The agent reads both as C strings: each array ends with its terminating zero.
+                    byte[] actionBytes = Encoding.UTF8.GetBytes(action + "\0");
                     byte[] dataBytes = null;
                     if (!string.IsNullOrEmpty(data))
-                        dataBytes = Encoding.UTF8.GetBytes(data);
-                    // Up to 2048 characters of response are accepted, and the capacity is passed
+                        dataBytes = Encoding.UTF8.GetBytes(data + "\0");
+                    // Up to 2048 bytes of UTF-8 response are accepted, and the length is passed
                     // as the limit. A null or empty data string is sent as a null array.
-                    StringBuilder response = new StringBuilder();
-                    response.Capacity = 2048;
-                    int ret = se_syn_send(module, actionBytes, dataBytes, response, response.Capacity);
-                    resp = response.ToString();
+                    byte[] response = new byte[2048];
+                    int ret = se_syn_send(module, actionBytes, dataBytes, response, response.Length);
+                    int responseLength = Array.IndexOf(response, (byte)0);
+                    resp = Encoding.UTF8.GetString(response, 0, responseLength < 0 ? response.Length : responseLength);
                     return ret;
                 }
             }
