@@ -60,6 +60,7 @@ namespace SmartAssist.Common
                     }
                 }
 
+               rk2.Close();
                LocalMachine.Close();
             }
             catch (Exception ex)
@@ -134,7 +135,7 @@ namespace SmartAssist.Common
                     rk = LocalMachine.CreateSubKey("SOFTWARE\\Evritra\\SmartEngine\\Configs\\", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(propertyName, value);
-
+                rk.Close();
             }
             catch (Exception ex)
             {
@@ -156,7 +157,7 @@ namespace SmartAssist.Common
             try
             {
                 RegistryKey LocalMachine = Registry.CurrentUser;
-                RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Configs\", true);
+                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Configs\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(propertyName, defaultValue);
@@ -214,7 +215,7 @@ namespace SmartAssist.Common
             try
             {
                 RegistryKey LocalMachine = Registry.CurrentUser;
-                RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
+                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(propertyName, defaultValue);
@@ -250,6 +251,7 @@ namespace SmartAssist.Common
                     rk = LocalMachine.CreateSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(Key, Value);
+                rk.Close();
 
                 LogHelper.WriteLog("SaveConfigIml From Registry Key :" + Key + "  Value : " + Value);
             }
@@ -307,6 +309,7 @@ namespace SmartAssist.Common
                     rk = LocalMachine.CreateSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(propertyName, value);
+                rk.Close();
             }
             catch (Exception ex)
             {
@@ -401,6 +404,7 @@ namespace SmartAssist.Common
             }
             finally
             {
+                rk2?.Close();
                 LocalMachine.Close();
             }
         }
@@ -416,7 +420,7 @@ namespace SmartAssist.Common
             try
             {
                 RegistryKey LocalMachine = Registry.CurrentUser;
-                RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
+                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(Key);

@@ -57,7 +57,7 @@ namespace SmartAssist.Common
         public void RegistShortCutKey(KeyModifiers key, System.Windows.Forms.Keys key1)
         {
             //注册快捷键
-            bool bRegisterHotKeyOk = RegisterHotKey(handle, messageID, KeyModifiers.Alt | KeyModifiers.Shift, System.Windows.Forms.Keys.S);
+            bool bRegisterHotKeyOk = RegisterHotKey(handle, messageID, key, key1);
             if (!bRegisterHotKeyOk)
             {
                 LogHelper.WriteLog("注册快捷键失败");

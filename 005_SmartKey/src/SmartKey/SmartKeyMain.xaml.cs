@@ -1587,6 +1587,8 @@ namespace SmartKey
         private void Window_Closed(object sender, EventArgs e)
         {
             _instance = null;
+            SetProperties.Instance.SceneCurrentMode -= Instance_SceneCurrentMode;
+            SetProperties.Instance.SceneCurrentPredict -= Instance_SceneCurrentPredict;
         }
 
 
@@ -1632,6 +1634,7 @@ namespace SmartKey
             ProgramScene p;
             if (!dic_mode_p.TryGetValue(mode, out p))
             {
+                mode = Mode.Work;
                 p = dic_mode_p[Mode.Work];
             }
 
@@ -1656,9 +1659,13 @@ namespace SmartKey
                 if (File.Exists(dic_mode_p[mode].Filepath))
                 {
                     Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(dic_mode_p[mode].Filepath);
-                    IntPtr hBitmap = icon.ToBitmap().GetHbitmap();
+                    Bitmap bitmap = icon.ToBitmap();
+                    IntPtr hBitmap = bitmap.GetHbitmap();
 
                     BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    DeleteObject(hBitmap);
+                    bitmap.Dispose();
+                    icon.Dispose();
                     customize_image.Background = new ImageBrush
                     {
                         ImageSource = bitmapSource
@@ -1894,6 +1901,9 @@ namespace SmartKey
 
         [DllImport("User32.dll", EntryPoint = "FindWindow")]
         private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
     }
 
 

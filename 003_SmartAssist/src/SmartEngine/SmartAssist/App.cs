@@ -735,6 +735,7 @@ namespace SmartEngine.SmartAssist
                 abilityCache = capstr;
                 cacheIdList = GetAbilityIdList(capstr);
             }
+            abilityResponse = true;
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 try

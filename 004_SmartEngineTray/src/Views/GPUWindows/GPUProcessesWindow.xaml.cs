@@ -34,6 +34,9 @@ namespace SmartEngineTray.Views.GPUWindows
         /// </summary>
         private int window_stuta = 1;//1弹出窗口或者只有一个确定按钮 2关闭DGPU 3Kill进程中 4影响太大进程kill完成
         private List<Process> lst_process = new List<Process>();
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         private BrushConverter brushConverter = new BrushConverter();
         private ManualResetEvent _resetEvent = new ManualResetEvent(false);
 
@@ -110,7 +113,13 @@ namespace SmartEngineTray.Views.GPUWindows
                                                where lstApp.App.Contains((int)p.ProcessId) && File.Exists(p.ExecutablePath)
                                                select p)
                             {
-                                ImageSource source = Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(tp.ExecutablePath).ToBitmap().GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(tp.ExecutablePath);
+                                System.Drawing.Bitmap bitmap = icon.ToBitmap();
+                                IntPtr hBitmap = bitmap.GetHbitmap();
+                                ImageSource source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                DeleteObject(hBitmap);
+                                bitmap.Dispose();
+                                icon.Dispose();
                                 // lst_process is rebuilt with listBox on every poll, so a click
                                 // always kills what is currently displayed.
                                 lst_process.Add(Process.GetProcessById((int)tp.ProcessId));
@@ -162,7 +171,13 @@ namespace SmartEngineTray.Views.GPUWindows
                                                 where lstApp.App.Contains((int)p.ProcessId) && File.Exists(p.ExecutablePath)
                                                 select p)
                             {
-                                ImageSource source2 = Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(tp2.ExecutablePath).ToBitmap().GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                System.Drawing.Icon icon2 = System.Drawing.Icon.ExtractAssociatedIcon(tp2.ExecutablePath);
+                                System.Drawing.Bitmap bitmap2 = icon2.ToBitmap();
+                                IntPtr hBitmap2 = bitmap2.GetHbitmap();
+                                ImageSource source2 = Imaging.CreateBitmapSourceFromHBitmap(hBitmap2, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                DeleteObject(hBitmap2);
+                                bitmap2.Dispose();
+                                icon2.Dispose();
                                 lst_process.Add(Process.GetProcessById((int)tp2.ProcessId));
                                 listBox.Items.Add(set_list_item(source2, tp2.ProcessName));
                             }
@@ -242,16 +257,23 @@ namespace SmartEngineTray.Views.GPUWindows
         {
             try
             {
-                // In states 1 and 2, listed processes are killed except this tool's own. An
-                // exception from any Kill ends the loop early, and the state stays unchanged.
+                // In states 1 and 2, listed processes are killed except this tool's own. A process
+                // that has already exited or cannot be killed is logged and the rest are still killed.
                 if (window_stuta <= 2)
                 {
                     foreach (Process process in lst_process)
                     {
-                        LogHelper.WriteLog($"Kill ID:{process.Id}, ProcessName:{process.ProcessName}",267, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
-                        if (!WhitelistProgram(process.ProcessName + ".exe"))
+                        try
                         {
-                            process.Kill();
+                            LogHelper.WriteLog($"Kill ID:{process.Id}, ProcessName:{process.ProcessName}",267, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                            if (!WhitelistProgram(process.ProcessName + ".exe"))
+                            {
+                                process.Kill();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.WriteLog("Kill Exception:" + ex.Message,283, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
                         }
                     }
                     // Requests a fresh list at once instead of waiting up to 5 s for the poll.

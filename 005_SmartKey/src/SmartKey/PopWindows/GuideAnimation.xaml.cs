@@ -84,12 +84,14 @@ namespace SmartKey.PopWindows {
                     if (!_is_switch) {
                         _step1_storyboard.Stop();
                         _step1_to_step2.Begin();
+                        _is_switch = true;
                     }
                     break;
                 case 2:
                     if (!_is_switch) {
                         _step2_storyboard.Stop();
                         _step2_to_step3.Begin();
+                        _is_switch = true;
                     }
                     break;
                 case 3:

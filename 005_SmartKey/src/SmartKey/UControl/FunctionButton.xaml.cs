@@ -22,8 +22,9 @@ namespace SmartKey.UControl
         {
             InitializeComponent();
             // The XAML bindings to Source, Text and MyToolTip resolve against this control's own
-            // properties, so a DataContext set on this instance from outside would break them.
-            DataContext = this;
+            // properties. Only the content gets this DataContext, so bindings a host sets on this
+            // control still resolve against the host's inherited DataContext.
+            ((FrameworkElement)Content).DataContext = this;
         }
         #region 依赖属性
         /// <summary>

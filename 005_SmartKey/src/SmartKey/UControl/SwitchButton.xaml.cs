@@ -48,6 +48,7 @@ namespace SmartKey.UControl {
             if (e.NewValue is int) {
                 SwitchButton ctl = (SwitchButton)sender;
                 ctl.MaxPage = (int)e.NewValue;
+                ctl.SelectedIndexChange();
             }
         }
         #endregion
@@ -105,10 +106,10 @@ namespace SmartKey.UControl {
         public SwitchButton() {
             InitializeComponent();
 
-            // Bindings in the control's XAML resolve against its own properties. Because this
-            // replaces the inherited DataContext, a binding a parent sets on this control also
-            // resolves here unless it names a source.
-            this.DataContext = this;
+            // Bindings in the control's XAML resolve against its own properties. Only the content
+            // gets this DataContext, so bindings a parent sets on this control still resolve
+            // against the inherited DataContext.
+            ((FrameworkElement)this.Content).DataContext = this;
         }
         /// <summary>
         /// 索引改变
