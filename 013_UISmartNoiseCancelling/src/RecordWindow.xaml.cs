@@ -169,14 +169,14 @@ namespace UISmartNoiseCancelling
         /// <returns></returns>
         private bool GetMicrophoneMuteStatus()
         {
-            var wasapi = new MMDeviceEnumerator();
+            using var wasapi = new MMDeviceEnumerator();
             wasapi.EnumerateAudioEndPoints(DataFlow.All, DeviceState.Active |
                                                                DeviceState.Disabled |
                                                                DeviceState.NotPresent |
                                                                DeviceState.Unplugged);
             // Only the default capture endpoint for the multimedia role is checked, and only its
             // mute switch.
-            MMDevice microPhone = wasapi.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
+            using MMDevice microPhone = wasapi.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
             return microPhone.AudioEndpointVolume.Mute;
         }
 
@@ -306,6 +306,7 @@ namespace UISmartNoiseCancelling
                     if (msg.ShowDialog() == true)
                     {
                         msg.Close();
+                        StopAudioPlay();
                         DialogResultFalse();
                     }
                 }
@@ -642,8 +643,12 @@ namespace UISmartNoiseCancelling
 
         protected override void OnClosed(EventArgs e)
         {
-            // The mute polling task sees this flag at its next check and exits.
+            // The mute polling task sees this flag at its next check and exits. Recording,
+            // playback and their timers stop with the window.
             closewindows = true;
+            recordTimer.Stop();
+            recordHelper.StopRecord();
+            StopAudioPlay();
             base.OnClosed(e);
         }
     }

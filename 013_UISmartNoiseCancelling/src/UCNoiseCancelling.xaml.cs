@@ -530,10 +530,12 @@ namespace UISmartNoiseCancelling
             // while the control stays loaded.
             _cancelSource = new CancellationTokenSource();
             _cancelToken = _cancelSource.Token;
+            // Each loop keeps its own token, so a later start cannot revive a stopped loop.
+            CancellationToken cancelToken = _cancelToken;
             hearsetTask = new Task(() =>
             {
                 Console.Write("线程: " + Thread.GetDomainID().ToString() + " 开始");
-                while (!_cancelToken.IsCancellationRequested)
+                while (!cancelToken.IsCancellationRequested)
                 {
                     if (ncVM.DolbyEnabled)
                     {
@@ -717,6 +719,8 @@ namespace UISmartNoiseCancelling
 
         private void RecordBtn_Click(object sender, RoutedEventArgs e)
         {
+            // A cancelled recording without enrolment goes back to the mode the user was in.
+            ncVM.LastMicroPhoneMode = ncVM.MicroPhoneMode;
             RecordVoice();
         }
 
@@ -768,10 +772,12 @@ namespace UISmartNoiseCancelling
             // both cases fall into the revert branch.
             if (voiceWindow != null && voiceWindow.ShowDialog() == true)
             {
-                // When the window was opened from the Record button in another mode, the model is
-                // not VoiceID and nothing is sent here.
+                // When the window was opened from the Record button in another mode, that mode is
+                // sent back to undo the Environmental switch above.
                 if (ncVM.MicroPhoneMode == MicroPhoneMode.VoiceID)
                     SendSetMicrophoneMode(MicroPhoneMode.VoiceID);
+                else
+                    SendSetMicrophoneMode(ncVM.MicroPhoneMode);
             }
             else
             {
@@ -804,8 +810,8 @@ namespace UISmartNoiseCancelling
 
         private bool GetMicrophonePermission(string regPath, string keyProperty)
         {
-            // The machine-wide consent value must contain "Allow"; a missing key here is not a
-            // denial. A missing value makes Contains throw, which is caught and counts as denied.
+            // The machine-wide consent value, where it is set, must contain "Allow"; a missing key
+            // or value here is not a denial.
             using (RegistryKey reg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(regPath, false))
             {
                 try
@@ -813,7 +819,7 @@ namespace UISmartNoiseCancelling
                     if (reg != null)
                     {
                         var value = reg.GetValue(keyProperty)?.ToString();
-                        if (!value.Contains("Allow"))
+                        if (value != null && !value.Contains("Allow"))
                         {
                             return false;
                         }
@@ -866,8 +872,8 @@ namespace UISmartNoiseCancelling
             {
                 // GetDefaultAudioEndpoint throws when no render device exists. That exception is
                 // what clears the Dolby switch and shows the speaker error dialog.
-                MMDeviceEnumerator devEnum = new MMDeviceEnumerator();
-                MMDevice defaultMMD = devEnum.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
+                using MMDeviceEnumerator devEnum = new MMDeviceEnumerator();
+                using MMDevice defaultMMD = devEnum.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
 
                 sendDolbyMode(true);
             }
@@ -975,7 +981,7 @@ namespace UISmartNoiseCancelling
         private void tabcontrol_Unloaded(object sender, RoutedEventArgs e)
         {
             var select_tabItem = (tabcontrol.SelectedItem as TabItem);
-            if (select_tabItem?.Name != DolbyItem.Name)
+            if (select_tabItem?.Name == DolbyItem.Name)
             {
                 dolbyStoryboardBegin(false);
             }

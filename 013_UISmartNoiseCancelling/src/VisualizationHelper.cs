@@ -129,6 +129,8 @@ namespace UISmartNoiseCancelling
                 _capture.WaveFormat = WaveFormat.CreateIeeeFloatWaveFormat(sample_rate, channels);
             }
 
+            // A recording still open keeps its file: it is closed before the file is replaced.
+            _writer?.Dispose();
             DeleteRecordFile();
 
             // The WAV header takes the WaveIn format, not the WASAPI one.
@@ -169,8 +171,8 @@ namespace UISmartNoiseCancelling
                 // Cleared first so RenderPanel stops drawing at once. Exceptions, such as stopping
                 // before any recording began, are swallowed.
                 _isStop = true;
-                _capture.StopRecording();
-                _capture1.StopRecording();
+                _capture?.StopRecording();
+                _capture1?.StopRecording();
             }
             catch
             {

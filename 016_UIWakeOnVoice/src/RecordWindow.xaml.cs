@@ -311,8 +311,8 @@ namespace UIWakeOnVoice
         {
             // The default capture device is read on each call, so a change of default microphone
             // is picked up.
-            var enumerator = new MMDeviceEnumerator();
-            var device = enumerator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
+            using var enumerator = new MMDeviceEnumerator();
+            using var device = enumerator.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
             return device.AudioEndpointVolume.Mute;
         }
 

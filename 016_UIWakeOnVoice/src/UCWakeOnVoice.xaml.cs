@@ -279,7 +279,7 @@ namespace UIWakeOnVoice
                     if (hklm != null)
                     {
                         var srt = hklm.GetValue(keyProperty)?.ToString();
-                        if (!srt.Contains("Allow"))
+                        if (srt != null && !srt.Contains("Allow"))
                         {
                             return false;
                         }
@@ -347,6 +347,7 @@ namespace UIWakeOnVoice
 
         private void TimerHide_Tick(object sender, EventArgs e)
         {
+            timerHide.Stop();
             cbx_question.IsChecked = false;
         }
 

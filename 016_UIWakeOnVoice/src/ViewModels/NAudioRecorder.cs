@@ -89,7 +89,7 @@ namespace UIWakeOnVoice.ViewModels
                 stp = 4;
                 waveSource.RecordingStopped += waveSource_RecordingStopped;
                 stp = 5;
-                WasapiLoopbackCapture loopbackCapture = new WasapiLoopbackCapture();
+                using WasapiLoopbackCapture loopbackCapture = new WasapiLoopbackCapture();
                 stp = 6;
                 var tepFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "se_record");
                 if (!Directory.Exists(tepFolder))
@@ -121,8 +121,10 @@ namespace UIWakeOnVoice.ViewModels
             }
             catch (Exception exception)
             {
-                // Failures are only logged, and the caller gets no signal.
+                // Failures are only logged, and the caller gets no signal. The file is released.
                 Console.WriteLine(stp.ToString() + " start rec error " + exception.Message);
+                waveFile?.Dispose();
+                waveFile = null;
             }
 
         }

@@ -57,6 +57,8 @@ namespace UIWakeOnVoice.ViewModels
         {
             this.savefilepath = savefilepath;
 
+            InitializeAudioWaveForm(parentPanel, args);
+
             InitializeCapture();
         }
 
@@ -67,6 +69,8 @@ namespace UIWakeOnVoice.ViewModels
             _capture = new WasapiCapture();
 
             _capture.DataAvailable += RecordAudio_DataAvailable;
+
+            _capture.DataAvailable += Capture_DataAvailable;
 
             this.bitsPerSample = _capture.WaveFormat.BitsPerSample;
 
@@ -123,7 +127,10 @@ namespace UIWakeOnVoice.ViewModels
             }
             catch (Exception)
             {
-
+                // Nothing is recorded: the file is released and the caller is told.
+                _writer?.Dispose();
+                _writer = null;
+                throw;
             }
         }
         public void StopRecord()
@@ -131,6 +138,7 @@ namespace UIWakeOnVoice.ViewModels
             _capture.StopRecording();
             _writer?.Flush();
             _writer?.Dispose();
+            _writer = null;
         }
 
         //每次从缓存池获取的音频数据
