@@ -57,7 +57,7 @@ namespace UIIntelligentThermalSystem
                 string keyProperty = property;
                 // The 64-bit view avoids WOW6432Node redirection when the process runs as 32-bit.
                 Microsoft.Win32.RegistryKey hklm64 = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-                using (Microsoft.Win32.RegistryKey hklm = hklm64.OpenSubKey(keyPath, true))
+                using (Microsoft.Win32.RegistryKey hklm = hklm64.OpenSubKey(keyPath, false))
                 {
                     if (hklm != null)
                     {
@@ -69,7 +69,7 @@ namespace UIIntelligentThermalSystem
                         {
                             if (key != null)
                             {
-                                result = (int)hklm.GetValue(keyProperty, result);
+                                result = (int)key.GetValue(keyProperty, result);
                             }
                         }
                     }
@@ -101,7 +101,7 @@ namespace UIIntelligentThermalSystem
                     {
                         // Creates the key and any missing parent keys before it is reopened for
                         // writing.
-                        hklm64.CreateSubKey(keyPath);
+                        hklm64.CreateSubKey(keyPath)?.Dispose();
                         using (Microsoft.Win32.RegistryKey key = hklm64.OpenSubKey(keyPath, true))
                         {
                             key.SetValue(keyProperty, value);

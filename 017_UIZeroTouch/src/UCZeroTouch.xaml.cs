@@ -167,7 +167,7 @@ namespace UIZeroTouch
                         {
                             if (Key != null)
                             {
-                                strResult = subKey.GetValue(pKey, strResult)?.ToString();
+                                strResult = Key.GetValue(pKey, strResult)?.ToString();
                             }
                         }
                     }
@@ -645,7 +645,7 @@ namespace UIZeroTouch
             LPCMsgHelper.Instance.SendMsgToModule(cmd, data, _attentionModuleId);
             //支持10\20\30\40\50\60秒
             //1=10秒，2=20秒，3=30秒，,4=40秒,5=50秒，6=60秒
-            int nVal = v / 10 - 1;
+            int nVal = v / 10;
             if (v % 10 > 0)
                 nVal++;
             BDataMethod.clickEvent(@"SA1005", "Value", nVal.ToString());

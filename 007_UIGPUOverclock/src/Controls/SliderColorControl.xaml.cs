@@ -38,7 +38,9 @@ namespace UIGPUOverclock.Controls
             get { return ((int)this.GetValue(ProgressValueProperty)); }
             set
             {
-                SetValue(ProgressValueProperty, value);
+                // A new value comes back here through OnProgressValueChanged, which seeks and
+                // raises ValueChanged once.
+                if (ProgressValue != value) { SetValue(ProgressValueProperty, value); return; }
                 // A zero maximum is replaced by 500, and that value stays in the property
                 // afterwards.
                 if (MaxValue == 0) { MaxValue = 500; }

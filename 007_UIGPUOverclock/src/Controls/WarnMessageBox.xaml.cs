@@ -142,7 +142,7 @@ namespace UIGPUOverclock.Controls
                         {
                             // Creates the missing path, then reopens it with write access to store
                             // the value.
-                            masoftware.CreateSubKey(path1); //创建该子项
+                            masoftware.CreateSubKey(path1)?.Dispose(); //创建该子项
                             using (RegistryKey masoft = masoftware.OpenSubKey(path1, true))
                             {
                                 masoft.SetValue(property1, value);

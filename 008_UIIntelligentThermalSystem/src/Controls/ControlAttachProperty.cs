@@ -12,9 +12,9 @@ namespace UIIntelligentThermalSystem.Controls
        DependencyProperty.RegisterAttached("HeadTitle", typeof(string), typeof(ControlAttachProperty), new FrameworkPropertyMetadata(""));
 
         /// <summary>
-        /// Reads through ToString, while GetExplain casts.
+        /// Casts like GetExplain, so a heading set to null reads as null.
         /// </summary>
-        public static string GetHeadTitle(DependencyObject d) => d.GetValue(HeadTitleProperty).ToString();
+        public static string GetHeadTitle(DependencyObject d) => (string)d.GetValue(HeadTitleProperty);
 
         public static void SetHeadTitle(DependencyObject obj, string value) => obj.SetValue(HeadTitleProperty, value);
 
@@ -31,7 +31,7 @@ namespace UIIntelligentThermalSystem.Controls
 
         public static System.Windows.Style GetTipInfo(DependencyObject d) => (System.Windows.Style)d.GetValue(TipInfoProperty);
 
-        public static void SetTipInfo(DependencyObject obj, string value) => obj.SetValue(TipInfoProperty, value);
+        public static void SetTipInfo(DependencyObject obj, System.Windows.Style value) => obj.SetValue(TipInfoProperty, value);
 
 
     }

@@ -13,7 +13,7 @@ namespace UIPowerBattery.Controls
 
         public static string GetHeadTitle(DependencyObject d)
         {
-            return d.GetValue(HeadTitleProperty).ToString();
+            return (string)d.GetValue(HeadTitleProperty);
         }
 
         public static void SetHeadTitle(DependencyObject obj, string value)

@@ -37,10 +37,10 @@ namespace UIZeroTouch.Controls
         private static void OnProgressValueChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             // Assigning the value the property already holds raises no further change, so this
-            // callback does not call itself again.
+            // callback does not call itself again. SetCurrentValue keeps a binding in place.
             if (int.TryParse(e.NewValue.ToString(), out int newProgress))
             {
-                ((SliderColorControl)sender).ProgressValue = newProgress;
+                ((SliderColorControl)sender).SetCurrentValue(ProgressValueProperty, newProgress);
             }
         }
 
