@@ -142,5 +142,24 @@ namespace PluginAPI
             }
 
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
+        /// The icon Windows shows for a file, as an image. The icon, its bitmap and the GDI bitmap
+        /// made for the copy are released before it returns.
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapSource GetAssociatedIconSource(string filePath)
+        {
+            using (Icon icon = Icon.ExtractAssociatedIcon(filePath))
+            using (Bitmap bitmap = icon.ToBitmap())
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                var source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(hBitmap);
+                return source;
+            }
+        }
     }
 }

@@ -1658,14 +1658,7 @@ namespace SmartKey
                 // If the stored path no longer exists, the scene is reset to quick search.
                 if (File.Exists(dic_mode_p[mode].Filepath))
                 {
-                    Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(dic_mode_p[mode].Filepath);
-                    Bitmap bitmap = icon.ToBitmap();
-                    IntPtr hBitmap = bitmap.GetHbitmap();
-
-                    BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    DeleteObject(hBitmap);
-                    bitmap.Dispose();
-                    icon.Dispose();
+                    BitmapSource bitmapSource = AssistTool.GetAssociatedIconSource(dic_mode_p[mode].Filepath);
                     customize_image.Background = new ImageBrush
                     {
                         ImageSource = bitmapSource
@@ -1901,9 +1894,6 @@ namespace SmartKey
 
         [DllImport("User32.dll", EntryPoint = "FindWindow")]
         private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
-
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
     }
 
 

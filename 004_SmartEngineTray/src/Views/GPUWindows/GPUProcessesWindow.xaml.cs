@@ -34,9 +34,6 @@ namespace SmartEngineTray.Views.GPUWindows
         /// </summary>
         private int window_stuta = 1;//1弹出窗口或者只有一个确定按钮 2关闭DGPU 3Kill进程中 4影响太大进程kill完成
         private List<Process> lst_process = new List<Process>();
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
         private BrushConverter brushConverter = new BrushConverter();
         private ManualResetEvent _resetEvent = new ManualResetEvent(false);
 
@@ -113,13 +110,7 @@ namespace SmartEngineTray.Views.GPUWindows
                                                where lstApp.App.Contains((int)p.ProcessId) && File.Exists(p.ExecutablePath)
                                                select p)
                             {
-                                System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(tp.ExecutablePath);
-                                System.Drawing.Bitmap bitmap = icon.ToBitmap();
-                                IntPtr hBitmap = bitmap.GetHbitmap();
-                                ImageSource source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                                DeleteObject(hBitmap);
-                                bitmap.Dispose();
-                                icon.Dispose();
+                                ImageSource source = AssistTool.GetAssociatedIconSource(tp.ExecutablePath);
                                 // lst_process is rebuilt with listBox on every poll, so a click
                                 // always kills what is currently displayed.
                                 lst_process.Add(Process.GetProcessById((int)tp.ProcessId));
@@ -171,13 +162,7 @@ namespace SmartEngineTray.Views.GPUWindows
                                                 where lstApp.App.Contains((int)p.ProcessId) && File.Exists(p.ExecutablePath)
                                                 select p)
                             {
-                                System.Drawing.Icon icon2 = System.Drawing.Icon.ExtractAssociatedIcon(tp2.ExecutablePath);
-                                System.Drawing.Bitmap bitmap2 = icon2.ToBitmap();
-                                IntPtr hBitmap2 = bitmap2.GetHbitmap();
-                                ImageSource source2 = Imaging.CreateBitmapSourceFromHBitmap(hBitmap2, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                                DeleteObject(hBitmap2);
-                                bitmap2.Dispose();
-                                icon2.Dispose();
+                                ImageSource source2 = AssistTool.GetAssociatedIconSource(tp2.ExecutablePath);
                                 lst_process.Add(Process.GetProcessById((int)tp2.ProcessId));
                                 listBox.Items.Add(set_list_item(source2, tp2.ProcessName));
                             }

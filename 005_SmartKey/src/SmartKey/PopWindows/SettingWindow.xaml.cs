@@ -29,9 +29,6 @@ namespace SmartKey.PopWindows
 
         public event PropertyChangedEventHandler PropertyChanged; //创建属性改变事件处理程序
 
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         // 发出属性改变通知
         protected internal virtual void OnPropertyChanged(string propertyName)
         {
@@ -132,13 +129,7 @@ namespace SmartKey.PopWindows
                 }
                 else if (dic_mode_p[mode].ProgramType == 1)
                 {
-                    Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(dic_mode_p[mode].Filepath);
-                    Bitmap bitmap = icon.ToBitmap();
-                    IntPtr ptr = bitmap.GetHbitmap();
-                    BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    DeleteObject(ptr);
-                    bitmap.Dispose();
-                    icon.Dispose();
+                    BitmapSource bitmapSource = AssistTool.GetAssociatedIconSource(dic_mode_p[mode].Filepath);
                     image = bitmapSource;
                 }
                 else if (dic_mode_p[mode].ProgramType == 2)
@@ -641,15 +632,7 @@ namespace SmartKey.PopWindows
 
                 }
 
-                Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(filepath_model.FileTargetPath);
-
-                Bitmap bitmap = icon.ToBitmap();
-                IntPtr ptr = bitmap.GetHbitmap();
-
-                BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                DeleteObject(ptr);
-                bitmap.Dispose();
-                icon.Dispose();
+                BitmapSource bitmapSource = AssistTool.GetAssociatedIconSource(filepath_model.FileTargetPath);
 
                 filepath_model.ExeImage = bitmapSource;
 
