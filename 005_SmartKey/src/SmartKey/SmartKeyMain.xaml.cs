@@ -282,8 +282,12 @@ namespace SmartKey
             if (model == Mode.None)
                 return;
 
-            // model must be a key of dic_mode_p; the indexer throws otherwise.
-            ProgramScene temp_p = dic_mode_p[model];
+            // A scene with no entry reports the Work entry, which is the one shown.
+            ProgramScene temp_p;
+            if (!dic_mode_p.TryGetValue(model, out temp_p))
+            {
+                temp_p = dic_mode_p[Mode.Work];
+            }
             // Only types 0 and 1 are reported, as "4" and "6". Type 2 sends nothing.
             if (temp_p.ProgramType == 0)
             {
@@ -1740,6 +1744,11 @@ namespace SmartKey
         {
             Mode temp_mode = SmartKeyModel.Instance.Mode == Mode.Smart ? SmartKeyModel.Instance.PredictScene : SmartKeyModel.Instance.Mode;
             // The dialog opens on the scene in effect, which is the predicted scene in Smart mode.
+            // A scene with no entry opens on the Work entry, which is the one shown.
+            if (!dic_mode_p.ContainsKey(temp_mode))
+            {
+                temp_mode = Mode.Work;
+            }
             SettingWindow dialog = new SettingWindow(dic_mode_p, temp_mode);
             // The custom scene can be configured only when the service reports support for it.
             dialog.custom.IsEnabled = SmartKeyModel.Instance.IsCustomVisible;
@@ -1767,11 +1776,13 @@ namespace SmartKey
         private void btn_start_Click(object sender, RoutedEventArgs e)
         {
             // In Smart mode the predicted scene's program is used. A scene with no entry falls
-            // back to the Work entry.
+            // back to the Work entry, which is then the one reset.
             Mode mode = SmartKeyModel.Instance.Mode == Mode.Smart ? SmartKeyModel.Instance.PredictScene : SmartKeyModel.Instance.Mode;
+            Mode entry = mode;
             ProgramScene temp;
             if (!dic_mode_p.TryGetValue(mode, out temp))
             {
+                entry = Mode.Work;
                 temp = dic_mode_p[Mode.Work];
             }
             if (temp.ProgramType == 1)
@@ -1783,7 +1794,7 @@ namespace SmartKey
                 }
                 else
                 {
-                    Reset_f(mode);
+                    Reset_f(entry);
                 }
             }
             else if (temp.ProgramType == 0)
@@ -1800,7 +1811,7 @@ namespace SmartKey
                 }
                 else
                 {
-                    Reset_f(mode);
+                    Reset_f(entry);
                 }
             }
 
