@@ -283,11 +283,7 @@ namespace SmartKey
                 return;
 
             // A scene with no entry reports the Work entry, which is the one shown.
-            ProgramScene temp_p;
-            if (!dic_mode_p.TryGetValue(model, out temp_p))
-            {
-                temp_p = dic_mode_p[Mode.Work];
-            }
+            ProgramScene temp_p = dic_mode_p[Get_entry_mode(model)];
             // Only types 0 and 1 are reported, as "4" and "6". Type 2 sends nothing.
             if (temp_p.ProgramType == 0)
             {
@@ -1630,17 +1626,21 @@ namespace SmartKey
         }
 
         /// <summary>
-        /// Fills the header shortcut for a scene. A scene without an entry, such as Smart or None,
-        /// shows the Work entry.
+        /// The scene whose entry is used: the scene itself, or Work when it has no entry, such as
+        /// Smart or None.
+        /// </summary>
+        private Mode Get_entry_mode(Mode mode)
+        {
+            return dic_mode_p.ContainsKey(mode) ? mode : Mode.Work;
+        }
+
+        /// <summary>
+        /// Fills the header shortcut for a scene. A scene without an entry shows the Work entry.
         /// </summary>
         private void Set_customize(Mode mode)
         {
-            ProgramScene p;
-            if (!dic_mode_p.TryGetValue(mode, out p))
-            {
-                mode = Mode.Work;
-                p = dic_mode_p[Mode.Work];
-            }
+            mode = Get_entry_mode(mode);
+            ProgramScene p = dic_mode_p[mode];
 
 
             // The tooltip is cleared first so a short name does not keep the tooltip of a longer
@@ -1745,11 +1745,7 @@ namespace SmartKey
             Mode temp_mode = SmartKeyModel.Instance.Mode == Mode.Smart ? SmartKeyModel.Instance.PredictScene : SmartKeyModel.Instance.Mode;
             // The dialog opens on the scene in effect, which is the predicted scene in Smart mode.
             // A scene with no entry opens on the Work entry, which is the one shown.
-            if (!dic_mode_p.ContainsKey(temp_mode))
-            {
-                temp_mode = Mode.Work;
-            }
-            SettingWindow dialog = new SettingWindow(dic_mode_p, temp_mode);
+            SettingWindow dialog = new SettingWindow(dic_mode_p, Get_entry_mode(temp_mode));
             // The custom scene can be configured only when the service reports support for it.
             dialog.custom.IsEnabled = SmartKeyModel.Instance.IsCustomVisible;
 
@@ -1778,13 +1774,8 @@ namespace SmartKey
             // In Smart mode the predicted scene's program is used. A scene with no entry falls
             // back to the Work entry, which is then the one reset.
             Mode mode = SmartKeyModel.Instance.Mode == Mode.Smart ? SmartKeyModel.Instance.PredictScene : SmartKeyModel.Instance.Mode;
-            Mode entry = mode;
-            ProgramScene temp;
-            if (!dic_mode_p.TryGetValue(mode, out temp))
-            {
-                entry = Mode.Work;
-                temp = dic_mode_p[Mode.Work];
-            }
+            Mode entry = Get_entry_mode(mode);
+            ProgramScene temp = dic_mode_p[entry];
             if (temp.ProgramType == 1)
             {
                 if (File.Exists(temp.Filepath))
