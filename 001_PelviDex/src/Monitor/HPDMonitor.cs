@@ -66,11 +66,11 @@ namespace PelviDex.Monitor
                 return;
             }
             isExist = true;
-            Thread regNotity = new Thread(() =>
+            Thread regNotifyThread = new Thread(() =>
             {
                 RegNotify();
             });
-            regNotity.Start();
+            regNotifyThread.Start();
             session.StateChanged += session_StateChanged;
         }
         public void StopListner()
@@ -141,24 +141,24 @@ namespace PelviDex.Monitor
                                 // Status values: 0 means unsupported, 1 locking, 3 presence
                                 // returned, 4 user left; a missing value reads as -1 and does
                                 // nothing.
-                                int HPDService = (int)key?.GetValue(GlobalVar.RegKey_HPDStatus, -1);
-                                if (HPDService == 0)
+                                int hpdStatus = (int)key?.GetValue(GlobalVar.RegKey_HPDStatus, -1);
+                                if (hpdStatus == 0)
                                 {
                                     GlobalVar.HPDServiceStatus = HPDServiceStatusType.NotSupport;
                                 }
-                                else if (HPDService == 3)
+                                else if (hpdStatus == 3)
                                 {
                                     BDataMethod.reportEvent("SA0005", "Value", "1", null, null, null, null);
                                     LogHelper.WriteLog("people is come back...");
                                     PresentDetectedHandler();
                                 }
-                                else if (HPDService == 4)
+                                else if (hpdStatus == 4)
                                 {
                                     BDataMethod.reportEvent("SA0005", "Value", "0", null, null, null, null);
                                     LogHelper.WriteLog("people is leave...");
                                     LeaveDetectedHandler();
                                 }
-                                else if (HPDService == 1)
+                                else if (hpdStatus == 1)
                                 {
                                     LogHelper.WriteLog("windows is locking...");
                                 }
@@ -251,7 +251,6 @@ namespace PelviDex.Monitor
                     session.IsLocked();
                     if (isCurrentLocked)
                     {
-                        int mun = 0;
                         // This loop has no upper bound, so the listener thread stays here until an
                         // unlock event arrives.
                         while (true)
@@ -263,7 +262,6 @@ namespace PelviDex.Monitor
                                 break;
                             }
                             Thread.Sleep(500);
-                            mun++;
 
 
                         }

@@ -9,7 +9,6 @@ using PelviDex.Utils;
 using PluginAPI;
 using PelviDex.SmartVideoPause;
 using Microsoft.Win32;
-using HotkeyMessageHelper = PelviDex.Utils.HotKeyMessageHelper;
 using Timer = System.Timers.Timer;
 using System.Runtime.CompilerServices;
 using System.Timers;
@@ -41,7 +40,6 @@ namespace PelviDex.SmartVideoPause
                     try
                     {
                         _isExistVideoConfig = true;
-                        _ = _isExistVideoConfig;
                     }
                     catch (Exception)
                     {
@@ -97,13 +95,13 @@ namespace PelviDex.SmartVideoPause
                     {
                         continue;
                     }
-                    foreach (VideoClient item2 in array)
+                    foreach (VideoClient videoClient in array)
                     {
                         // The Process is stored on the shared VideoClient from the configured
                         // list. It stays there across calls until overwritten.
-                        item2.Process = item;
-                        LogHelper.WriteLog("HPD video GetVideoStateByPid Process=" + item2.ProcessName + ";WinProcess=" + item2.WindowProcessName);
-                        videoClientList.Add(item2);
+                        videoClient.Process = item;
+                        LogHelper.WriteLog("HPD video GetVideoStateByPid Process=" + videoClient.ProcessName + ";WinProcess=" + videoClient.WindowProcessName);
+                        videoClientList.Add(videoClient);
                     }
                 }
             }
@@ -131,16 +129,15 @@ namespace PelviDex.SmartVideoPause
 
         private bool SetAllMatchedVideoState(VideoStateType setState = VideoStateType.InActive)
         {
-            // Both public entry points set HPDServiceStatus first. A status of 0 ends the pass as
-            // a failure without touching any player.
-            if ((int)HPDServiceStatus == 0)
+            // Both public entry points set HPDServiceStatus first. A NotSupport status ends the pass
+            // as a failure without touching any player.
+            if (HPDServiceStatus == HPDServiceStatusType.NotSupport)
             {
                 return false;
             }
-            int num = 0;
+            int successCount = 0;
 
-            List<VideoClient> matchedList = null;
-            matchedList = GetMatchedBackgroundVideoProcessList();
+            List<VideoClient> matchedList = GetMatchedBackgroundVideoProcessList();
             // Null entries are ignored here, so a list holding only nulls is treated as no
             // players.
             if (matchedList == null || (from x in matchedList
@@ -154,12 +151,12 @@ namespace PelviDex.SmartVideoPause
             {
                 if (SetSingleMatchedVideoState(matchedProcess, setState))
                 {
-                    num++;
+                    successCount++;
                 }
             }
             // True only when every listed entry succeeded. Null entries count toward the total, so
             // any null makes the result false.
-            return num == matchedList.Count();
+            return successCount == matchedList.Count();
         }
 
         private bool SetSingleMatchedVideoState(VideoClient matchedProcess, VideoStateType setState)
@@ -175,9 +172,9 @@ namespace PelviDex.SmartVideoPause
                 // or the null access lands in the catch below.
                 VideoStateType currVideoState = ((!matchedProcess.SpecialPlayer) ? GetVideoStateByPid(matchedProcess.Process.Id) : GetVideoStateByPid(matchedProcess.WinProcess.Id));
                 LogHelper.WriteLog($"HPD currVideoState: {currVideoState}, setState: {setState};SpecialPlayer: {matchedProcess.SpecialPlayer}");
-                // (int)setState == 0 is the InActive default that SetAllMatchedVideoPause uses.
+                // InActive is the default that SetAllMatchedVideoPause uses.
                 // Pausing is tried only when the player currently reads Active.
-                if (HPDServiceStatus == HPDServiceStatusType.LeaveDetect && (int)setState == 0 && currVideoState == VideoStateType.Active)
+                if (HPDServiceStatus == HPDServiceStatusType.LeaveDetect && setState == VideoStateType.InActive && currVideoState == VideoStateType.Active)
                 {
                     LogHelper.WriteLog("matchedProcess.ProcessName>>>"+matchedProcess.ProcessName);
                     #region 狸播的soundmeter获取音量的值一直为0导致发送播放热键后获取到的值还是0造成播放失败的特殊处理
@@ -192,9 +189,9 @@ namespace PelviDex.SmartVideoPause
                             result = HotKeyMessageHelper.SendCmdCommand(ldPlayerCmd);
                             return result;
                         }
-                        catch (Exception ex4)
+                        catch (Exception ex)
                         {
-                            LogHelper.WriteLog("play leplayer error:" + ex4.Message);
+                            LogHelper.WriteLog("play leplayer error:" + ex.Message);
                             return result;
                         }
                     }
@@ -214,9 +211,9 @@ namespace PelviDex.SmartVideoPause
                             result = HotKeyMessageHelper.SendCmdCommand(ldPlayerCmd);
                             return result;
                         }
-                        catch (Exception ex4)
+                        catch (Exception ex)
                         {
-                            LogHelper.WriteLog("play leplayer error:" + ex4.Message);
+                            LogHelper.WriteLog("play leplayer error:" + ex.Message);
                             return result;
                         }
                     }
@@ -228,10 +225,9 @@ namespace PelviDex.SmartVideoPause
                     LogHelper.WriteLog($"{currVideoState} can not operation play or pause!");
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Exception ex3 = ex2;
-                LogHelper.WriteLog("HPD video SetAllMatchedVideoState error:" + ex3.Message);
+                LogHelper.WriteLog("HPD video SetAllMatchedVideoState error:" + ex.Message);
             }
             return result;
         }
@@ -338,14 +334,14 @@ namespace PelviDex.SmartVideoPause
                     // window is skipped entirely.
                     if (!string.IsNullOrEmpty(videoPlayer.WindowProcessName))
                     {
-                        Process process2 = (from x in processes
+                        Process winProcess = (from x in processes
                                             where x.ProcessName.Equals(videoPlayer.WindowProcessName) && !x.MainWindowHandle.Equals(IntPtr.Zero)
                                             select x).FirstOrDefault();
-                        if (process2 == null)
+                        if (winProcess == null)
                         {
                             continue;
                         }
-                        videoPlayer.WinProcess = process2;
+                        videoPlayer.WinProcess = winProcess;
                     }
                     if (videoPlayer.SpecialPlayer)
                     {
@@ -439,7 +435,7 @@ namespace PelviDex.SmartVideoPause
 
         private bool PresentDetectedHandler(VideoClient matchedProcess)
         {
-            bool flag = false;
+            bool result = false;
             VideoStateType currVideoState = ((!matchedProcess.SpecialPlayer) ? GetVideoStateByPid(matchedProcess.Process.Id) : GetVideoStateByPid(matchedProcess.WinProcess.Id));
             double lastVideoPauseTimeDiff = GetLastVideoPauseTimeDiff();
             LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff}, now: {DateTime.Now}");
@@ -447,19 +443,19 @@ namespace PelviDex.SmartVideoPause
             // state, since the hotkey toggles the pause it just caused. After 40 s it is sent only
             // if the player reads as InActive. A gap of exactly 40000 ms matches neither branch
             // and only logs.
-            if (lastVideoPauseTimeDiff < (double)IGNORE_DELAY_TIMER)
+            if (lastVideoPauseTimeDiff < IGNORE_DELAY_TIMER)
             {
-                flag = SendVideoPauseHotKeyMessage(matchedProcess);
-                LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} < 40s 直接发送热键进行播放操作, 操作结果 = {flag} ");
+                result = SendVideoPauseHotKeyMessage(matchedProcess);
+                LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} < 40s 直接发送热键进行播放操作, 操作结果 = {result} ");
             }
-            else if (lastVideoPauseTimeDiff > (double)IGNORE_DELAY_TIMER)
+            else if (lastVideoPauseTimeDiff > IGNORE_DELAY_TIMER)
             {
                 LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} > 40s");
-                if ((int)currVideoState == 0)
+                if (currVideoState == VideoStateType.InActive)
                 {
                     LogHelper.WriteLog($"HPD 离开间隔时间:{lastVideoPauseTimeDiff} > 40s 当前视频状态: {currVideoState};进行播放操作；");
-                    flag = SendVideoPauseHotKeyMessage(matchedProcess);
-                    LogHelper.WriteLog($"HPD 播放结果:{flag}");
+                    result = SendVideoPauseHotKeyMessage(matchedProcess);
+                    LogHelper.WriteLog($"HPD 播放结果:{result}");
                 }
                 else
                 {
@@ -470,7 +466,7 @@ namespace PelviDex.SmartVideoPause
             {
                 LogHelper.WriteLog($"2333333333333不发送热键timeDiff = {lastVideoPauseTimeDiff};currVideoState = {currVideoState}");
             }
-            return flag;
+            return result;
         }
 
         private bool SendVideoPauseHotKeyMessage(VideoClient vClient)
@@ -490,14 +486,14 @@ namespace PelviDex.SmartVideoPause
             {
                 // The player's own window is used when it has one. Otherwise the paired WinProcess
                 // window is used.
-                IntPtr intPtr = (vClient.Process.MainWindowHandle.Equals(IntPtr.Zero) ? vClient.WinProcess.MainWindowHandle : vClient.Process.MainWindowHandle);
-                WindowProcessHelper.SetFocusActiveWindowProcess(intPtr);
+                IntPtr hwnd = (vClient.Process.MainWindowHandle.Equals(IntPtr.Zero) ? vClient.WinProcess.MainWindowHandle : vClient.Process.MainWindowHandle);
+                WindowProcessHelper.SetFocusActiveWindowProcess(hwnd);
                 // Gives the focus change 100 ms to take effect before keys are posted to the
                 // window.
                 Thread.Sleep(100);
                 if (vClient.Process.ProcessName.Equals(GlobalVar.VideoClient_WMPlayer))
                 {
-                    HotkeyMessageHelper.PostHotKeyMessageCtrlP1(intPtr);
+                    HotKeyMessageHelper.PostHotKeyMessageCtrlP1(hwnd);
                     LogHelper.WriteLog("HPD video SendVideoPauseHotKeyMessage vmplayer success");
                     // When resuming, the state is read again after 100 ms. If it is still
                     // InActive, a second Ctrl+P message is posted.
@@ -506,15 +502,15 @@ namespace PelviDex.SmartVideoPause
                         Thread.Sleep(100);
                         VideoStateType videoStateType = GetVideoStateByPid(vClient.Process.Id);
                         LogHelper.WriteLog($"HPD video SendVideoPauseHotKeyMessage vmplayer start;VideoStateType: {videoStateType}");
-                        if ((int)videoStateType == 0)
+                        if (videoStateType == VideoStateType.InActive)
                         {
-                            HotkeyMessageHelper.PostHotKeyMessageCtrlP(intPtr);
+                            HotKeyMessageHelper.PostHotKeyMessageCtrlP(hwnd);
                         }
                     }
                 }
                 else
                 {
-                    HotkeyMessageHelper.PostHotKeyMessageSpace(intPtr);
+                    HotKeyMessageHelper.PostHotKeyMessageSpace(hwnd);
                     if (vClient.Process.MainWindowHandle.Equals(IntPtr.Zero))
                     {
                         LogHelper.WriteLog($"————{vClient.WindowProcessName};{vClient.WinProcess.Id}————");
@@ -526,10 +522,9 @@ namespace PelviDex.SmartVideoPause
                 }
                 result = true;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Exception ex3 = ex2;
-                LogHelper.WriteLog("HPD video SendVideoPauseHotKeyMessage error:" + ex3.Message);
+                LogHelper.WriteLog("HPD video SendVideoPauseHotKeyMessage error:" + ex.Message);
                 result = false;
             }
             return result;
@@ -547,7 +542,7 @@ namespace PelviDex.SmartVideoPause
                 // Same flow as LeaveDetectedHandler1, except that only InActiveOrMute defers the
                 // decision.
                 VideoStateType videoStateType = vsManager.GetVideoStateByAudioEndpointVolume(matchedProcess.Process.Id);
-                if ((int)videoStateType == 0)
+                if (videoStateType == VideoStateType.InActive)
                 {
                     WriteRegVideoPauseStatus();
                     return;
@@ -597,10 +592,9 @@ namespace PelviDex.SmartVideoPause
                 isSetSuccessed = SendVideoPauseHotKeyMessage(matchedProcess);
                 WriteRegVideoPauseStatus(isSetSuccessed);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Exception ex3 = ex2;
-                LogHelper.WriteLog("HPD video SetSingleMatchedVideoState LeaveDetectedHandler Error:" + ex3.Message);
+                LogHelper.WriteLog("HPD video SetSingleMatchedVideoState LeaveDetectedHandler Error:" + ex.Message);
             }
         }
 
@@ -611,9 +605,9 @@ namespace PelviDex.SmartVideoPause
             {
                 vsManager = new VideoStateManager();
                 VideoStateType videoStateType = vsManager.GetVideoStateByAudioEndpointVolume(matchedProcess.Process.Id);
-                // 0 is InActive, so the player is already paused. Only the registry record is
+                // InActive: the player is already paused. Only the registry record is
                 // refreshed, and this counts as success.
-                if ((int)videoStateType == 0)
+                if (videoStateType == VideoStateType.InActive)
                 {
                     //不需要发送热键进行暂停操作，只需要将注册表中的状态纠正
                     WriteRegVideoPauseStatus();
@@ -678,10 +672,9 @@ namespace PelviDex.SmartVideoPause
                 WriteRegVideoPauseStatus(isSetSuccessed);
                 return isSetSuccessed;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Exception ex3 = ex2;
-                LogHelper.WriteLog("HPD video SetSingleMatchedVideoState LeaveDetectedHandler Error:" + ex3.Message);
+                LogHelper.WriteLog("HPD video SetSingleMatchedVideoState LeaveDetectedHandler Error:" + ex.Message);
                 return false;
             }
         }

@@ -31,18 +31,18 @@ namespace PelviDex.SmartVideoPause
                 // The result of this enumeration is discarded; only the default multimedia render
                 // endpoint below is searched.
                 _MMDeviceEnumerator?.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.All);
-                SessionCollection sessionCollectin = _MMDeviceEnumerator?.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia)?.AudioSessionManager?.Sessions;
-                if (sessionCollectin == null || sessionCollectin.Count == 0)
+                SessionCollection sessionCollection = _MMDeviceEnumerator?.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia)?.AudioSessionManager?.Sessions;
+                if (sessionCollection == null || sessionCollection.Count == 0)
                 {
                     LogHelper.WriteLog("HPD video sessions can not find");
                     return result;
                 }
-                for (int i = 0; i < sessionCollectin.Count; i++)
+                for (int i = 0; i < sessionCollection.Count; i++)
                 {
                     // The null-conditional skips empty slots, so a null entry never matches.
-                    if (sessionCollectin[i]?.GetProcessID == pId)
+                    if (sessionCollection[i]?.GetProcessID == pId)
                     {
-                        result = sessionCollectin[i];
+                        result = sessionCollection[i];
                         break;
                     }
                 }
