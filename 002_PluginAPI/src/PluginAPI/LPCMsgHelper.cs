@@ -150,7 +150,7 @@ namespace PluginAPI
         public int SendGetAbilityToService()
         {
             LogHelper.WriteLog($"SendGetAbilityToService");
-            return SESyncAgentHelper.Instance.SendMessage(1, "ability", null,out string response);
+            return SESyncAgentHelper.Instance.SendMessage((int)PCMMessageModule.PcmMessageModuleService, "ability", null,out string response);
         }
         public int SendMsgToModule(String msg, String msgProto, PCMMessageModule module = PCMMessageModule.PcmMessageModuleService)
         {
