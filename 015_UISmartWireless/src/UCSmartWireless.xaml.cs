@@ -20,7 +20,7 @@ namespace UISmartWireless
     public partial class UCSmartWireless : UserControl, IPluginAPI
     {
         private bool isInitial;
-        private PCMMessageModule _moduleId = (PCMMessageModule)3001;
+        private PCMMessageModule _moduleId = PCMMessageModule.PcmMessageModuleWirelessplugin;
         /// <summary>
         /// Gives "F3001" (3001 padded to four digits). This is the outer key of every outgoing
         /// message and the key read back in SetCapability.
