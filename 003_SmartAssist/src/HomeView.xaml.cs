@@ -264,7 +264,7 @@ namespace SmartAssist
                 return;
             }
             string childPage = moduleId;
-            bool flag = false;
+            bool found = false;
             int index = 0;
             int childindex = 0;
             if (moduleId.Length == 6)
@@ -277,7 +277,7 @@ namespace SmartAssist
                     // only when it hosts more than one plugin id.
                     if (control.PluginId != null && control.PluginId.Contains(moduleId) && control.UIControl != null)
                     {
-                        flag = true;
+                        found = true;
                         index = lbx_menu1.Items.IndexOf(control);
                         if (control.PluginId.Count > 1)
                         {
@@ -304,7 +304,7 @@ namespace SmartAssist
                                 }
                                 if (pluginids.Contains(moduleId))
                                 {
-                                    flag = true;
+                                    found = true;
                                     childindex = control.ControlChilds.IndexOf(childcontrol);
                                     if (childcontrol.UIControl == null)
                                     {
@@ -332,7 +332,7 @@ namespace SmartAssist
                                     break;
                                 }
                             }
-                            if (flag)
+                            if (found)
                             {
                                 index = lbx_menu1.Items.IndexOf(control);
                                 break;
@@ -342,12 +342,12 @@ namespace SmartAssist
                 }
                 // A "0900" id that matched nothing, or any id containing "0001", opens the first
                 // entry. The "0001" case applies even when a match was found.
-                if ((!flag && moduleId.Contains("0900")) || moduleId.Contains("0001"))
+                if ((!found && moduleId.Contains("0900")) || moduleId.Contains("0001"))
                 {
-                    flag = true;
+                    found = true;
                     index = 0;
                 }
-                if (flag)
+                if (found)
                 {
                     HomeViewModel.Instance.SelectedIndex = index;
                 }

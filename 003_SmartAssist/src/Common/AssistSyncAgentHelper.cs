@@ -175,7 +175,7 @@ namespace SmartAssist.Common
             string str = Marshal.PtrToStringAuto(ptr);
             byte[] byte_len = Encoding.Unicode.GetBytes(str);
 
-            int num = 0;
+            int length = 0;
             foreach (byte b in byte_len)
             {
                 if (b == 0x00)
@@ -183,9 +183,9 @@ namespace SmartAssist.Common
                     break;
                 }
                 else
-                    num++;
+                    length++;
             }
-            var result = Encoding.UTF8.GetString(byte_len, 0, num);
+            var result = Encoding.UTF8.GetString(byte_len, 0, length);
 
             return result;
         }

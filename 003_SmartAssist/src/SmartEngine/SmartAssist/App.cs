@@ -428,9 +428,9 @@ namespace SmartEngine.SmartAssist
                             UnstallSmartEngine();
                         });
                     }
-                    catch (Exception ex3)
+                    catch (Exception ex)
                     {
-                        LogHelper.Error(ex3);
+                        LogHelper.Error(ex);
                     }
                 }
             });
@@ -624,9 +624,9 @@ namespace SmartEngine.SmartAssist
         /// Returns empty when the key is missing or not a JSON string. A numeric id is not
         /// converted.
         /// </summary>
-        private string json_string(JToken jwearther, string v)
+        private string json_string(JToken json, string key)
         {
-            var jToken = jwearther[v];
+            var jToken = json[key];
             if (jToken != null && jToken.Type == JTokenType.String)
             {
                 return jToken.Value<string>();
@@ -639,9 +639,9 @@ namespace SmartEngine.SmartAssist
         /// Returns 0 when the key is missing or not a JSON integer. Example: "ability":"1" as a
         /// string gives 0, so that entry counts as not enabled.
         /// </summary>
-        private int json_int(JToken jwearther, string v)
+        private int json_int(JToken json, string key)
         {
-            var jToken = jwearther[v];
+            var jToken = json[key];
             if (jToken != null && jToken.Type == JTokenType.Integer)
             {
                 return jToken.Value<int>();
@@ -667,13 +667,13 @@ namespace SmartEngine.SmartAssist
             try
             {
                 var array = JArray.Parse(capstr);
-                foreach (JObject jwearther in array)
+                foreach (JObject jAbility in array)
                 {
-                    var v = json_string(jwearther, "id");
-                    var v2 = json_int(jwearther, "ability");
-                    var text = jwearther["items"]?.ToString();
+                    var id = json_string(jAbility, "id");
+                    var ability = json_int(jAbility, "ability");
+                    var items = jAbility["items"]?.ToString();
                     //设置能力
-                    UIConfig.ControlManager.Instance.AddAbility(v, v2, text);
+                    UIConfig.ControlManager.Instance.AddAbility(id, ability, items);
                 }
 
                 // Modules are built from the cache only while no menu item is selected, and then
@@ -745,19 +745,19 @@ namespace SmartEngine.SmartAssist
                         return;
                     }
                     var array = JArray.Parse(capstr);
-                    foreach (JObject jwearther in array)
+                    foreach (JObject jAbility in array)
                     {
-                        var v = json_string(jwearther, "id");
-                        var v2 = json_int(jwearther, "ability");
-                        var text2 = jwearther["items"]?.ToString();
-                        LogHelper.WriteLog($"plugin = {v}; ability = {v2}; abilitys = {text2}");
-                        UIConfig.ControlManager.Instance.AddAbility(v, v2, text2);
-                        var iuiplugin = UIConfig.ControlManager.Instance.GetUIPlugin(v);
+                        var id = json_string(jAbility, "id");
+                        var ability = json_int(jAbility, "ability");
+                        var items = jAbility["items"]?.ToString();
+                        LogHelper.WriteLog($"plugin = {id}; ability = {ability}; abilitys = {items}");
+                        UIConfig.ControlManager.Instance.AddAbility(id, ability, items);
+                        var iuiplugin = UIConfig.ControlManager.Instance.GetUIPlugin(id);
                         // The panels that show their state from the items text receive it as
                         // capability; the colour panel the whole entry, for its colortype.
-                        if (iuiplugin != null && (v == "F4004" || v == "F3002" || v == "F2003" || v == "F2001" || v == "F2004" || v == "F4002" || v == "F4007"))
+                        if (iuiplugin != null && (id == "F4004" || id == "F3002" || id == "F2003" || id == "F2001" || id == "F2004" || id == "F4002" || id == "F4007"))
                         {
-                            iuiplugin.SetCapability(v == "F2003" ? jwearther.ToString() : text2);
+                            iuiplugin.SetCapability(id == "F2003" ? jAbility.ToString() : items);
                         }
                     }
                     // This uses the non-short-circuit "|", so all three flags are read. The menu
@@ -797,19 +797,19 @@ namespace SmartEngine.SmartAssist
             // list are not counted. Input that is not JSON throws to the caller.
             var array = JArray.Parse(newCapstr);
             var changedNum = 0;
-            foreach (JObject jwearther in array)
+            foreach (JObject jAbility in array)
             {
-                var v = json_string(jwearther, "id");
-                var v2 = json_int(jwearther, "ability") == 1;
-                if (!v2 && cacheIdList.Contains(v))
+                var id = json_string(jAbility, "id");
+                var enabled = json_int(jAbility, "ability") == 1;
+                if (!enabled && cacheIdList.Contains(id))
                 {
                     changedNum++;
-                    LogHelper.WriteLog("Ability lose " + v);
+                    LogHelper.WriteLog("Ability lose " + id);
                 }
-                else if (v2 && !cacheIdList.Contains(v))
+                else if (enabled && !cacheIdList.Contains(id))
                 {
                     changedNum++;
-                    LogHelper.WriteLog("Ability new find " + v);
+                    LogHelper.WriteLog("Ability new find " + id);
                 }
             }
             if(changedNum > 0)
@@ -847,7 +847,7 @@ namespace SmartEngine.SmartAssist
 
         private bool UnInstanllCheck()
         {
-            var flag = false;
+            var isUninstall = false;
             var array = Environment.GetCommandLineArgs();
             if (Environment.CommandLine.Contains("/servicerun"))
             {
@@ -859,16 +859,16 @@ namespace SmartEngine.SmartAssist
             }
             for (var i = 0; i < array.Length; i++)
             {
-                var text = array[i].ToUpper();
-                if (text == "UNINSTALL" || text == "-UNINSTALL" || text == "/UNINSTALL")
+                var arg = array[i].ToUpper();
+                if (arg == "UNINSTALL" || arg == "-UNINSTALL" || arg == "/UNINSTALL")
                 {
-                    flag = true;
+                    isUninstall = true;
                     UIConfig.ControlManager.Instance.ResetControl();
-                    return flag;
+                    return isUninstall;
                 }
             }
 
-            return flag;
+            return isUninstall;
         }
 
         /// <summary>
@@ -957,13 +957,13 @@ namespace SmartEngine.SmartAssist
             if (ability.Equals("null\n")) return idList;
 
             var array = JArray.Parse(ability);
-            foreach (JObject jwearther in array)
+            foreach (JObject jAbility in array)
             {
-                var flag = json_int(jwearther, "ability") == 1;
-                var text = json_string(jwearther, "id");
-                if (flag)
+                var enabled = json_int(jAbility, "ability") == 1;
+                var id = json_string(jAbility, "id");
+                if (enabled)
                 {
-                    idList.Add(text);
+                    idList.Add(id);
                 } 
             }
             return idList;
