@@ -62,14 +62,6 @@ namespace PluginAPI
         }
 
         /// <summary>
-        /// The line and file name are where the caller stands; only the message is written.
-        /// </summary>
-        public static void WriteLog(string msg, int line, string file)
-        {
-            WriteLog(msg);
-        }
-
-        /// <summary>
         /// Before each append, a file over 1 MiB is deleted and the record starts a new file. Every
         /// error is dropped, including a write attempted before InitLog has set LogPath.
         /// </summary>

@@ -30,7 +30,7 @@ namespace SmartEngineTray.Views.GPUWindows
         private CancellationToken _cancelToken;
         /// <summary>
         /// Path: 1 → 2 when the first list is non-empty. 2 → 3 after the kill click. 3 → 4 when the
-        /// next list is still non-empty. An empty list in 1 or 3 closes the window with b true.
+        /// next list is still non-empty. An empty list in 1 or 3 closes the window with switchOffDgpu true.
         /// </summary>
         private int window_stuta = 1;//1弹出窗口或者只有一个确定按钮 2关闭DGPU 3Kill进程中 4影响太大进程kill完成
         private List<Process> lst_process = new List<Process>();
@@ -51,9 +51,9 @@ namespace SmartEngineTray.Views.GPUWindows
         public GPUProcessesWindow()
         {
             InitializeComponent();
-            double num = PluginAPI.AssistTool.GetScaleValue(this);
-            base.MinWidth = base.Width * num;
-            base.MinHeight = base.Height * num;
+            double scale = PluginAPI.AssistTool.GetScaleValue(this);
+            base.MinWidth = base.Width * scale;
+            base.MinHeight = base.Height * scale;
             base.Width = base.MinWidth;
             base.Height = base.MinHeight;
         }
@@ -66,26 +66,26 @@ namespace SmartEngineTray.Views.GPUWindows
         {
             try
             {
-                LogHelper.WriteLog("ShowProcessesWindow SetProcessesData begin: " + data,64, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                LogHelper.WriteLog("ShowProcessesWindow SetProcessesData begin: " + data);
                 LstApp lstApp = JsonConvert.DeserializeObject<LstApp>(data);
                 // A null App and an empty App are treated the same for the closing checks.
-                bool flag = lstApp.App == null || lstApp.App?.Count == 0;
-                textBlock_no_process.Visibility = (flag ? Visibility.Visible : Visibility.Collapsed);
+                bool noProcess = lstApp.App == null || lstApp.App?.Count == 0;
+                textBlock_no_process.Visibility = (noProcess ? Visibility.Visible : Visibility.Collapsed);
                 if (window_stuta == 1)
                 {
-                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 1",71, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 1");
                     // Nothing runs on the discrete GPU, so it can be switched off without showing
                     // the window.
-                    if (flag)
+                    if (noProcess)
                     {
-                        CloseWin(b: true);
+                        CloseWin(switchOffDgpu: true);
                         return;
                     }
                     window_stuta = 2;
                 }
                 if (window_stuta == 2)
                 {
-                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 2",86, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 2");
                     // Makes the window fully opaque once there is a list to show.
                     this.Opacity = 1.0;
                     listBox.Items.Clear();
@@ -99,7 +99,6 @@ namespace SmartEngineTray.Views.GPUWindows
                     }
                     using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("select ProcessId, Name, ExecutablePath from Win32_Process"))
                     {
-                        var dictionary = new Dictionary<string, System.Drawing.Image>();
                         using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
                         {
                             // Only IDs present in both WMI and App are listed. A process whose
@@ -126,10 +125,10 @@ namespace SmartEngineTray.Views.GPUWindows
                 // Otherwise the window moves to state 4 with text2 and a disabled button.
                 if (window_stuta == 3)
                 {
-                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 3",128, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
-                    if (flag)
+                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 3");
+                    if (noProcess)
                     {
-                        CloseWin(b: true);
+                        CloseWin(switchOffDgpu: true);
                         return;
                     }
                     window_stuta = 4;
@@ -140,40 +139,39 @@ namespace SmartEngineTray.Views.GPUWindows
                 }
                 if (window_stuta == 4)
                 {
-                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 4",147, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData 4");
                     listBox.Items.Clear();
                     lst_process = new List<Process>();
                     // Once every listed process is gone, the button is enabled; clicking it in
-                    // state 4 closes with b true.
-                    if (flag)
+                    // state 4 closes with switchOffDgpu true.
+                    if (noProcess)
                     {
                         text3.Visibility = Visibility.Hidden;
                         rightBtn.IsEnabled = true;
                         return;
                     }
                     rightBtn.IsEnabled = false;
-                    using (ManagementObjectSearcher managementObjectSearcher2 = new ManagementObjectSearcher("select ProcessId, Name, ExecutablePath from Win32_Process"))
+                    using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("select ProcessId, Name, ExecutablePath from Win32_Process"))
                     {
-                        var dictionary2 = new Dictionary<string, System.Drawing.Image>();
-                        using (ManagementObjectCollection managementObjectCollection2 = managementObjectSearcher2.Get())
+                        using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
                         {
-                            foreach (var tp2 in from p in (from n in managementObjectCollection2.Cast<ManagementObject>()
+                            foreach (var tp in from p in (from n in managementObjectCollection.Cast<ManagementObject>()
                                                            select new { ProcessId = (uint)n["ProcessId"], ProcessName = (string)n["Name"], ExecutablePath = (string)n["ExecutablePath"] })
                                                 where lstApp.App.Contains((int)p.ProcessId) && File.Exists(p.ExecutablePath)
                                                 select p)
                             {
-                                ImageSource source2 = AssistTool.GetAssociatedIconSource(tp2.ExecutablePath);
-                                lst_process.Add(Process.GetProcessById((int)tp2.ProcessId));
-                                listBox.Items.Add(set_list_item(source2, tp2.ProcessName));
+                                ImageSource source = AssistTool.GetAssociatedIconSource(tp.ExecutablePath);
+                                lst_process.Add(Process.GetProcessById((int)tp.ProcessId));
+                                listBox.Items.Add(set_list_item(source, tp.ProcessName));
                             }
                         }
                     }
-                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData end",186, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                    LogHelper.WriteLog("ShowProcessesWindow SetProcessesData end");
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("ShowProcessesWindow SetProcessesData error,ex=" + ex.Message,191, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                LogHelper.WriteLog("ShowProcessesWindow SetProcessesData error,ex=" + ex.Message);
             }
         }
 
@@ -250,7 +248,7 @@ namespace SmartEngineTray.Views.GPUWindows
                     {
                         try
                         {
-                            LogHelper.WriteLog($"Kill ID:{process.Id}, ProcessName:{process.ProcessName}",267, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                            LogHelper.WriteLog($"Kill ID:{process.Id}, ProcessName:{process.ProcessName}");
                             if (!WhitelistProgram(process.ProcessName + ".exe"))
                             {
                                 process.Kill();
@@ -258,7 +256,7 @@ namespace SmartEngineTray.Views.GPUWindows
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteLog("Kill Exception:" + ex.Message,283, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                            LogHelper.WriteLog("Kill Exception:" + ex.Message);
                         }
                     }
                     // Requests a fresh list at once instead of waiting up to 5 s for the poll.
@@ -267,12 +265,12 @@ namespace SmartEngineTray.Views.GPUWindows
                 }
                 else
                 {
-                    CloseWin(b: true);
+                    CloseWin(switchOffDgpu: true);
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("Kill Exception",283, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                LogHelper.WriteLog("Kill Exception");
             }
         }
 
@@ -337,19 +335,19 @@ namespace SmartEngineTray.Views.GPUWindows
         }
 
         /// <summary>
-        /// b true tells the GPU module the discrete GPU may be switched off; false only logs.
+        /// switchOffDgpu true tells the GPU module the discrete GPU may be switched off; false only logs.
         /// Either way polling stops and Instance is cleared.
         /// </summary>
-        private void CloseWin(bool b)
+        private void CloseWin(bool switchOffDgpu)
         {
-            if (b)
+            if (switchOffDgpu)
             {
                 LPCMsgHelper.Instance.SendMsgToModule("set_dgpu_yes_tray", PCMMessageModule.PcmMessageModuleGpuOc);
-                LogHelper.WriteLog("GPU Send Cmd set_dgpu_yes_tray",350, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                LogHelper.WriteLog("GPU Send Cmd set_dgpu_yes_tray");
             }
             else
             {
-                LogHelper.WriteLog("DGPU click no",354, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+                LogHelper.WriteLog("DGPU click no");
             }
             StopListenerNCStatus();
             IsShow = false;
@@ -360,7 +358,7 @@ namespace SmartEngineTray.Views.GPUWindows
         private void SendGetApp()
         {
             LPCMsgHelper.Instance.SendMsgToModule("get_app_run_gpu_tray", PCMMessageModule.PcmMessageModuleGpuOc);
-            LogHelper.WriteLog("GPU Send Cmd get_app_run_gpu_tray",365, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\GPUWindows\\GPUProcessesWindow.xaml.cs");
+            LogHelper.WriteLog("GPU Send Cmd get_app_run_gpu_tray");
         }
 
         private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

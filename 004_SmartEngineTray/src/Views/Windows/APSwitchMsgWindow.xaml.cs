@@ -36,9 +36,9 @@ namespace SmartEngineTray.Views.Windows
             InitializeComponent();
             // Scales the XAML size by the window's scale value. The minimums are set first so the
             // scaled size is also the smallest allowed.
-            double num = PluginAPI.AssistTool.GetScaleValue(this);
-            base.MinWidth = base.Width * num;
-            base.MinHeight = base.Height * num;
+            double scale = PluginAPI.AssistTool.GetScaleValue(this);
+            base.MinWidth = base.Width * scale;
+            base.MinHeight = base.Height * scale;
             base.Width = base.MinWidth;
             base.Height = base.MinHeight;
             // A missing value falls back to a fixed past date. It never equals today's yyyy-MM-dd
@@ -60,16 +60,16 @@ namespace SmartEngineTray.Views.Windows
         private void CheckStringChinese(Run run, string text)
         {
             BrushConverter brushConverter = new System.Windows.Media.BrushConverter();
-            var flag = false;
+            var hasWide = false;
             foreach (char c in text)
             {
                 if (c > 127)
                 {
-                    flag = true;
+                    hasWide = true;
                     break;
                 }
             }
-            if (flag)
+            if (hasWide)
             {
                 if (text.Length > 6)
                 {
@@ -130,7 +130,7 @@ namespace SmartEngineTray.Views.Windows
         }
         private void SendAPSwitch(int isConnect = 2)
         {
-            LogHelper.WriteLog("send msg to 3001, do ap switch.", 129, "C:\\ProgramData\\Jenkins\\.jenkins\\workspace\\Build_SE_App1.7.0\\SmartEngineTray\\Views\\Windows\\APSwitchMsgWindow.xaml.cs");
+            LogHelper.WriteLog("send msg to 3001, do ap switch.");
             // The doubled braces are literal braces in string.Format; 2 yields {"isconnect":2}.
             // Cancel and close send 1, OK sends 2.
             string properties = string.Format("{{\"isconnect\":{0}}}", isConnect);

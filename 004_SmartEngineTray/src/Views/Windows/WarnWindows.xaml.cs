@@ -20,10 +20,10 @@ namespace SmartEngineTray.Views.Windows
             // Primary screen width in WPF units divided by desktop width in pixels converts the
             // cursor pixels. E.g. 1280/1920: a cursor at (1920,1080) maps to (1280,720), and the
             // window's bottom-right corner lands there.
-            double num = SystemParameters.PrimaryScreenWidth / (rect.Right - rect.Left);
+            double scale = SystemParameters.PrimaryScreenWidth / (rect.Right - rect.Left);
             Point cursorPosition = MousePostion.GetCursorPosition();
-            base.Top = (cursorPosition.Y * (double)num - this.Height);
-            base.Left = (cursorPosition.X * (double)num - this.Width);
+            base.Top = (cursorPosition.Y * scale - this.Height);
+            base.Left = (cursorPosition.X * scale - this.Width);
             base.Topmost = true;
             // Writes 1 to RestoreSystemError in the 64-bit local machine view as soon as the
             // warning is built, before the user acts on it.
