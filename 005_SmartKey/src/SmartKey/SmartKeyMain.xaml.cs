@@ -227,11 +227,11 @@ namespace SmartKey
         /// <summary>
         /// 主窗口显示
         /// </summary>
-        public void ShowWin(ref bool b, string ability)
+        public void ShowWin(ref bool isFirst, string ability)
         {
-            // b is a first-show flag held by the caller. The one-time setup below runs once and
-            // then clears it.
-            if (b)
+            // isFirst is a first-show flag held by the caller. The one-time setup below runs once
+            // and then clears it.
+            if (isFirst)
             {
                 if (!RegistryHelper.Instance.GetFirstRunReg())
                 {
@@ -253,7 +253,7 @@ namespace SmartKey
                     RegistryHelper.Instance.SetSmartKeyIsFirst();
                     IsShowGuideAnimation = false;
                 }
-                b = false;
+                isFirst = false;
             }
             // Abilities are parsed before showing, so the grid is already laid out when the panel
             // appears.
@@ -893,35 +893,35 @@ namespace SmartKey
         /// unsupported and hides its button. For a list button, a value n selects item n - 1. For a
         /// toggle, 2 means on and any other value means off.
         /// </summary>
-        private void set_btn_select(int v1, int model)
+        private void set_btn_select(int index, int model)
         {
-            if (_arr_btn[v1] is FunctionButton)
+            if (_arr_btn[index] is FunctionButton)
             {
-                FunctionButton b = _arr_btn[v1] as FunctionButton;
-                b.SelectionItem = model - 1;
+                FunctionButton button = _arr_btn[index] as FunctionButton;
+                button.SelectionItem = model - 1;
             }
-            else if (_arr_btn[v1] is FunctionBoolButton)
+            else if (_arr_btn[index] is FunctionBoolButton)
             {
-                FunctionBoolButton b = (_arr_btn[v1] as FunctionBoolButton);
-                b.IsChecked =  model == 2;
+                FunctionBoolButton button = (_arr_btn[index] as FunctionBoolButton);
+                button.IsChecked =  model == 2;
             }
             // Both stores are keyed by button index. _arr_ability drives show_grid. _dic_ability
             // counts how many distinct indices have reported, which the loading overlay check
             // uses.
-            _arr_ability[v1] = model != 0;
-            _dic_ability[v1] = model != 0;
+            _arr_ability[index] = model != 0;
+            _dic_ability[index] = model != 0;
         }
 
         /// <summary>
         /// 解析色彩管理
         /// </summary>
-        /// <param name="b"></param>
-        public void AnalyzeColor(int b, int model)
+        /// <param name="colorType"></param>
+        public void AnalyzeColor(int colorType, int model)
         {
             try
             {
                 FunctionButton color = _arr_btn[3] as FunctionButton;
-                if (b == 1 && color.LstText.Count != 4)
+                if (colorType == 1 && color.LstText.Count != 4)
                 {
                     color.LstText.Clear();
                     color.LstText.Add(SEUIText.Instance.ColorManagerText.Default1);
@@ -934,7 +934,7 @@ namespace SmartKey
                     color.LstSource.Add(new BitmapImage(new Uri("../Res/SmartKay/function_color1.png", UriKind.Relative)));
                     color.LstSource.Add(new BitmapImage(new Uri("../Res/SmartKay/function_color2.png", UriKind.Relative)));
                 }
-                else if (b == 2 && color.LstText.Count != 2)
+                else if (colorType == 2 && color.LstText.Count != 2)
                 {
                     color.LstText.Clear();
                     color.LstText.Add(SEUIText.Instance.ColorManagerText.SRGB1);
@@ -946,7 +946,7 @@ namespace SmartKey
                 // In the four-item list, raw values 2 to 5 select items 0 to 3. In the two-item
                 // list only 4 and 5 apply, selecting sRGB and P3. Any other value leaves the
                 // selection unchanged.
-                if (b == 1)
+                if (colorType == 1)
                 {
                     switch (model)
                     {
@@ -964,7 +964,7 @@ namespace SmartKey
                             break;
                     }
                 }
-                else if (b == 2)
+                else if (colorType == 2)
                 {
                     switch (model)
                     {
@@ -987,8 +987,8 @@ namespace SmartKey
         /// <summary>
         /// 解析夜间优化
         /// </summary>
-        /// <param name="b"></param>
-        public void AnalyzePower(int b)
+        /// <param name="nightbility"></param>
+        public void AnalyzePower(int nightbility)
         {
             
             try
@@ -996,7 +996,7 @@ namespace SmartKey
                 FunctionButton pw = _arr_btn[1] as FunctionButton;
                 // A nightbility of 1 gives four entries and anything else gives three. The list is
                 // rebuilt only when the count differs.
-                if (b == 1 && pw.LstText.Count != 4)
+                if (nightbility == 1 && pw.LstText.Count != 4)
                 {
                     pw.LstText.Clear();
                     pw.LstText.Add("常规模式");
@@ -1009,7 +1009,7 @@ namespace SmartKey
                     pw.LstSource.Add(new BitmapImage(new Uri("../Res/SmartKay/function_pw1.png", UriKind.Relative)));
                     pw.LstSource.Add(new BitmapImage(new Uri("../Res/SmartKay/function_pw4.png", UriKind.Relative)));
                 }
-                else if (b != 1 && pw.LstText.Count != 3)
+                else if (nightbility != 1 && pw.LstText.Count != 3)
                 {
                     pw.LstText.Clear();
                     pw.LstText.Add("常规模式");
@@ -1703,17 +1703,17 @@ namespace SmartKey
         /// </summary>
         private void CheckStringChinese(TextBlock run, string text)
         {
-            bool flag = false;
+            bool hasWide = false;
             foreach (var i in text)
             {
                 if (i > 127)
                 {
-                    flag = true;
+                    hasWide = true;
                     break;
                 }
             }
 
-            if (flag)
+            if (hasWide)
             {
                 if (text.Length > 6)
                 {
