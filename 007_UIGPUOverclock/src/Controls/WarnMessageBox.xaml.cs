@@ -81,29 +81,28 @@ namespace UIGPUOverclock.Controls
         private static int GetLocalMachineRegValue(string path, string property)
         {
             // -1 is returned when the key or value is missing or when anything throws.
-            int l = -1;
+            int value = -1;
             try
             {
-                string path1 = path, property1 = property;
                 // Opening the subkey for writing needs rights under HKLM. A refusal throws and is
                 // logged, and the result stays -1.
-                using (RegistryKey masoftware = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                 {
-                    using (RegistryKey xiaoxiao = masoftware.OpenSubKey(path1, true))
+                    using (RegistryKey key = baseKey.OpenSubKey(path, true))
                     {
-                        if (xiaoxiao != null)
+                        if (key != null)
                         {
                             // The cast expects a DWORD value. Any other value kind throws and
                             // leaves -1.
-                            l = (int)xiaoxiao.GetValue(property1, l);
+                            value = (int)key.GetValue(property, value);
                         }
                         else
                         {
-                            using (RegistryKey masoft = masoftware.OpenSubKey(path1, false))
+                            using (RegistryKey readKey = baseKey.OpenSubKey(path, false))
                             {
-                                if (masoft != null)
+                                if (readKey != null)
                                 {
-                                    l = (int)masoft.GetValue(property1, l);
+                                    value = (int)readKey.GetValue(property, value);
                                 }
                             }
                         }
@@ -114,7 +113,7 @@ namespace UIGPUOverclock.Controls
             {
                 LogHelper.Error(ex);
             }
-            return l;
+            return value;
         }
 
         /// <summary>
@@ -129,23 +128,22 @@ namespace UIGPUOverclock.Controls
             // caller cannot tell that the choice was not saved.
             try
             {
-                string path1 = path, property1 = property;
-                using (RegistryKey masoftware = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                 {
-                    using (RegistryKey xiaoxiao = masoftware.OpenSubKey(path1, true))
+                    using (RegistryKey key = baseKey.OpenSubKey(path, true))
                     {
-                        if (xiaoxiao != null)
+                        if (key != null)
                         {
-                            xiaoxiao.SetValue(property1, value);
+                            key.SetValue(property, value);
                         }
                         else
                         {
                             // Creates the missing path, then reopens it with write access to store
                             // the value.
-                            masoftware.CreateSubKey(path1)?.Dispose(); //创建该子项
-                            using (RegistryKey masoft = masoftware.OpenSubKey(path1, true))
+                            baseKey.CreateSubKey(path)?.Dispose(); //创建该子项
+                            using (RegistryKey createdKey = baseKey.OpenSubKey(path, true))
                             {
-                                masoft.SetValue(property1, value);
+                                createdKey.SetValue(property, value);
                             }
                         }
                     }

@@ -26,7 +26,7 @@ namespace UIGPUOverclock.ViewModels
             set
             {
                 gpuOverMaxValue = value;
-                gpuOverCoefficient = (double)3334 / gpuOverMaxValue;
+                gpuOverCoefficient = 3334 / gpuOverMaxValue;
                 OnPropertyChanged("GPUOverMaxValue");
             }
         }
@@ -37,7 +37,7 @@ namespace UIGPUOverclock.ViewModels
             set
             {
                 vramOverMaxValue = value;
-                vramOverCoefficient = (double)3334 / vramOverMaxValue;
+                vramOverCoefficient = 3334 / vramOverMaxValue;
                 OnPropertyChanged("VramOverMaxValue");
             }
         }
@@ -84,12 +84,12 @@ namespace UIGPUOverclock.ViewModels
                 // below. Set BaseGPUValue before GPUOverValue, because the gauge and GPUMaxValue
                 // use the base as it is at this moment.
                 if(BaseGPUValue == 0) { BaseGPUValue = 6666; }//GPU 基频 防止除0
-                gpubaseCoefficient = (double)6666 / (double)BaseGPUValue;//GPU 6666 满值
+                gpubaseCoefficient = (double)6666 / BaseGPUValue;//GPU 6666 满值
                 // Base times its coefficient is always 6666, so the base fills two thirds of the
                 // 10000-unit gauge whatever the real frequency. Example: offset 250 with a maximum
                 // of 500 gives 6666 + 250 × 6.668 = 8333. A full offset reaches 10000, the end of
                 // the RoundProgress sweep.
-                GPUUIValue = Convert.ToInt32((double)BaseGPUValue * gpubaseCoefficient + (double)GPUOverValue * gpuOverCoefficient);
+                GPUUIValue = Convert.ToInt32(BaseGPUValue * gpubaseCoefficient + GPUOverValue * gpuOverCoefficient);
                 GPUMaxValue = BaseGPUValue + GPUOverValue;
                 OnPropertyChanged("GPUOverValue");
             }
@@ -147,10 +147,10 @@ namespace UIGPUOverclock.ViewModels
                 // Same rules as GPUOverValue: a base of 0 becomes 6666, and the base and maximum
                 // must be set before the offset.
                 if(BaseVramValue == 0) { BaseVramValue = 6666; }//防止除0
-                vrambaseCoefficient = (double)6666 / (double)BaseVramValue;
+                vrambaseCoefficient = (double)6666 / BaseVramValue;
                 // Example: base 7000, offset 500, maximum 500 gives 6666 + 3334 = 10000, a full
                 // gauge. This is rounded to int, unlike GPUUIValue.
-                VramUIValue = Convert.ToInt32((double)BaseVramValue * vrambaseCoefficient + (double)VramOverValue * vramOverCoefficient);
+                VramUIValue = Convert.ToInt32(BaseVramValue * vrambaseCoefficient + VramOverValue * vramOverCoefficient);
                 VramMaxValue = BaseVramValue + VramOverValue;
                 OnPropertyChanged("VramOverValue");
             }
