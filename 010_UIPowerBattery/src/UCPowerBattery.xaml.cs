@@ -210,9 +210,9 @@ namespace UIPowerBattery
         /// <param name="jsondata"></param>
         private bool LoadSetting(string jsondata)
         {
-            var t = JsonConvert.DeserializeObject<SmartBatteryArgs>(jsondata);
+            var args = JsonConvert.DeserializeObject<SmartBatteryArgs>(jsondata);
 
-            if (t == null)
+            if (args == null)
             {
                 LogHelper.WriteLog("Failed: analysis response jsondata:" + jsondata);
                 return false;
@@ -227,7 +227,7 @@ namespace UIPowerBattery
                 return true;
             }
 
-            switch (t.Cmd)
+            switch (args.Cmd)
             {
                 case CmdType.GET_CHARGING_MODE:
 
@@ -236,13 +236,13 @@ namespace UIPowerBattery
                     // mode back to it.
                     _OnChanging = true;
 
-                    _batteryViewModel.Mode = t.Charging_Mode;
-                    _batteryViewModel.Version = t.Version;
+                    _batteryViewModel.Mode = args.Charging_Mode;
+                    _batteryViewModel.Version = args.Version;
 
                     // Night visibility comes from its own field; only a value of 1 shows it.
-                    radBtnNight.Visibility = t.nightbility == 1 ? Visibility.Visible : Visibility.Collapsed;
+                    radBtnNight.Visibility = args.nightbility == 1 ? Visibility.Visible : Visibility.Collapsed;
 
-                    LoadFunSetting(t.ModeName);
+                    LoadFunSetting(args.ModeName);
 
                     StoryboardBegin(_batteryViewModel.Mode);
 
@@ -260,7 +260,7 @@ namespace UIPowerBattery
 
             // For a GET reply this is always true, because _OnChanging was just cleared. For any
             // other reply it is the service's Result field.
-            return t.Cmd == CmdType.GET_CHARGING_MODE ? _OnChanging != true : t.Result;
+            return args.Cmd == CmdType.GET_CHARGING_MODE ? _OnChanging != true : args.Result;
         }           
 
 
