@@ -232,22 +232,22 @@ namespace UISmartNoiseCancelling
                 ncVM.VoiceidEnabled = true;
             }
 
-            int num = 0;
+            int visibleTabs = 0;
             if (MicrophoneItem.Visibility == Visibility.Visible)
             {
-                num++;
+                visibleTabs++;
             }
             if (SpeakerItem.Visibility == Visibility.Visible)
             {
-                num++;
+                visibleTabs++;
             }
             if (DolbyItem.Visibility == Visibility.Visible)
             {
-                num++;
+                visibleTabs++;
             }
             // Tab Tag is cleared when exactly one tab is visible and set to "Hand" when two or
             // three are.
-            if (num == 1) {
+            if (visibleTabs == 1) {
                 DolbyItem.Tag = String.Empty;
                 MicrophoneItem.Tag = String.Empty;
                 SpeakerItem.Tag = String.Empty;
@@ -902,12 +902,12 @@ namespace UISmartNoiseCancelling
         /// Returns -1 when the key is absent or not an integer, so callers cannot tell that case
         /// from a real -1 value.
         /// </summary>
-        private int json_int(JToken jwearther, string v)
+        private int json_int(JToken json, string key)
         {
-            var strw_code = jwearther[v];
-            if (strw_code != null && strw_code.Type == JTokenType.Integer)
+            var jToken = json[key];
+            if (jToken != null && jToken.Type == JTokenType.Integer)
             {
-                return strw_code.Value<int>();
+                return jToken.Value<int>();
             }
             return -1;
         }
