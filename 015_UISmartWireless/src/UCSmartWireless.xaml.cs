@@ -356,15 +356,14 @@ namespace UISmartWireless
 
         public int GetMessageModule()
         {
-            // 0x0BB9 is 3001, the same value as _moduleId.
-            return 0x0BB9;
+            return (int)_moduleId;
         }
 
-        private int json_int(JToken jwearther, string v)
+        private int json_int(JToken json, string key)
         {
             // Returns -1 when the key is missing or not an integer, which never equals 2, so the
             // box ends up unchecked.
-            var value = jwearther[v];
+            var value = json[key];
             if (value != null && value.Type == JTokenType.Integer)
             {
                 return value.Value<int>();
@@ -385,20 +384,20 @@ namespace UISmartWireless
                 if (json != null)
                 {
                     //智能修复
-                    int v = json_int(json, "F3001");
-                    LogHelper.WriteLog(String.Format("job get status = {0}", v));
-                    this.cbx_Restore.IsChecked = v == 2;
+                    int restoreStatus = json_int(json, "F3001");
+                    LogHelper.WriteLog(String.Format("job get status = {0}", restoreStatus));
+                    this.cbx_Restore.IsChecked = restoreStatus == 2;
 
                     //succeed show
                     int showv = json_int(json, "success");
 
                     json_int(json, "F30011");
-                    int v1 = json_int(json, "F30013");
+                    int restore1Status = json_int(json, "F30013");
 
-                    int v2 = json_int(json, "F30014");
+                    int wifiSwitchStatus = json_int(json, "F30014");
 
-                    this.cbx_Restore1.IsChecked = v1 == 2;
-                    this.cbx_wifi_switch.IsChecked = v2 == 2;
+                    this.cbx_Restore1.IsChecked = restore1Status == 2;
+                    this.cbx_wifi_switch.IsChecked = wifiSwitchStatus == 2;
                 }
             }
             catch (Exception ex)
@@ -536,13 +535,13 @@ namespace UISmartWireless
                         LPCMsgHelper.Instance.SendMsgToUI("setHomeMask", "true");
                         if (swArgs.windows == 2)
                         {
-                            var yht = new TipsWindow2() { Owner = Window.GetWindow(this) };
-                            yht.ShowDialog();
+                            var tipsWindow = new TipsWindow2() { Owner = Window.GetWindow(this) };
+                            tipsWindow.ShowDialog();
                         }
                         else
                         {
-                            var yht = new TipsWindow1(swArgs.windows, "") { Owner = Window.GetWindow(this) };
-                            yht.ShowDialog();
+                            var tipsWindow = new TipsWindow1(swArgs.windows, "") { Owner = Window.GetWindow(this) };
+                            tipsWindow.ShowDialog();
                         }
 
                         LPCMsgHelper.Instance.SendMsgToUI("setHomeMask", "false");
@@ -622,8 +621,8 @@ namespace UISmartWireless
             else if (item.WifiEncry == 2 && item.WifiConnected != 1)
             {
                 LPCMsgHelper.Instance.SendMsgToUI("setHomeMask", "true");
-                var yht = new TipsWindow1(99, item.WifiName) { Owner = Window.GetWindow(this) };
-                yht.ShowDialog();
+                var tipsWindow = new TipsWindow1(99, item.WifiName) { Owner = Window.GetWindow(this) };
+                tipsWindow.ShowDialog();
                 LPCMsgHelper.Instance.SendMsgToUI("setHomeMask", "false");
             }
             else
