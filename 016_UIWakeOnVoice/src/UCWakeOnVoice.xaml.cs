@@ -65,14 +65,14 @@ namespace UIWakeOnVoice
         }
 
         // 0-不支持， 2-支持
-        private int json_int(JToken jwearther, string v)
+        private int json_int(JToken json, string key)
         {
             // Returns -1 when the key is missing or not an integer, so callers test for exact
             // values and treat anything else as off or failed.
-            JToken strw = jwearther[v];
-            if (strw != null && strw.Type == JTokenType.Integer)
+            JToken jToken = json[key];
+            if (jToken != null && jToken.Type == JTokenType.Integer)
             {
-                return (int)strw;
+                return (int)jToken;
             }
             else
             {
@@ -278,8 +278,8 @@ namespace UIWakeOnVoice
                 {
                     if (hklm != null)
                     {
-                        var srt = hklm.GetValue(keyProperty)?.ToString();
-                        if (srt != null && !srt.Contains("Allow"))
+                        var value = hklm.GetValue(keyProperty)?.ToString();
+                        if (value != null && !value.Contains("Allow"))
                         {
                             return false;
                         }
@@ -301,8 +301,8 @@ namespace UIWakeOnVoice
                 {
                     if (hklm != null)
                     {
-                        var srt = hklm.GetValue(keyProperty)?.ToString();
-                        if (srt.Contains("Allow"))
+                        var value = hklm.GetValue(keyProperty)?.ToString();
+                        if (value.Contains("Allow"))
                         {
                             return true;
                         }
