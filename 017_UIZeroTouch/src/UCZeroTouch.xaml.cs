@@ -124,8 +124,8 @@ namespace UIZeroTouch
                 string strResult = GetLocalMachineRegValue(@"SOFTWARE\Evritra\SmartEngine\config", "scene_cus");
 
                 if(!string.IsNullOrEmpty(strResult)) {
-                    var jwearther = JObject.Parse(strResult);
-                    int iStatus =  json_int(jwearther, _strModuleId);
+                    var json = JObject.Parse(strResult);
+                    int iStatus =  json_int(json, _strModuleId);
                     if (iStatus==1 || iStatus==2) {
                         ZeroTouchViewModel.Instance.PresenceLeaveEnabled = (iStatus == 2) ? true : false;
                         ZeroTouchViewModel.Instance.ApproachEnabled = (iStatus == 2) ? true : false;
@@ -134,9 +134,9 @@ namespace UIZeroTouch
                 }
             }
         }
-        int json_int(JToken jwearther, string v)
+        int json_int(JToken json, string key)
         {
-            var dataobj = jwearther[v];
+            var dataobj = json[key];
             // Returns -1 for a missing key or any non-integer token. A quoted "2" also gives -1,
             // so callers treat it like a missing key.
             if (dataobj == null || dataobj.Type != JTokenType.Integer)
@@ -296,12 +296,12 @@ namespace UIZeroTouch
                 if (status == "{}")
                     return false;
 
-                var jwearther = JObject.Parse(status);
-                if (jwearther != null)
+                var json = JObject.Parse(status);
+                if (json != null)
                 {
                     //延时打开
-                    int iDelay = json_int(jwearther, "delay");
-                    int iStatus = json_int(jwearther, "status");
+                    int iDelay = json_int(json, "delay");
+                    int iStatus = json_int(json, "status");
                     // A status of 0, or a missing or non-integer one (-1), hides the tab. Only 2
                     // checks the switch.
                     attention.Visibility = iStatus > 0 ? Visibility.Visible : Visibility.Hidden;
@@ -502,10 +502,10 @@ namespace UIZeroTouch
                 LogHelper.WriteLog("stop video pause.");
                 // Kills every process with this name, including ones this control did not start.
                 // Errors are logged and not rethrown.
-                var pas = Process.GetProcessesByName("PelviDex");
-                foreach (var pa in pas)
+                var processes = Process.GetProcessesByName("PelviDex");
+                foreach (var process in processes)
                 {
-                    pa.Kill();
+                    process.Kill();
                 }
             }
             catch (Exception e)

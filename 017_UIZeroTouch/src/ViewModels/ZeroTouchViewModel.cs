@@ -327,18 +327,18 @@ namespace UIZeroTouch.ViewModels
                 {
                     if (setting.PresenceLeaveWaitTime.HasValue == true)
                     {
-                        var waitTime1 = (int)setting.PresenceLeaveWaitTime;
+                        var waitTime = (int)setting.PresenceLeaveWaitTime;
                         // The wait time is converted here and the converted value is stored. The
                         // PresenceLeaveTimeout setter then passes the stored value through
                         // GetTimeOutValue a second time before sending it to hpd, so any change to
                         // the mapping affects both steps.
-                        var waitTime2 = GetTimeOutValue(waitTime1);
-                        LogHelper.WriteLog($"update PresenceLeaveTimeout = {PresenceLeaveTimeout}; new = {waitTime2}");
+                        var timeout = GetTimeOutValue(waitTime);
+                        LogHelper.WriteLog($"update PresenceLeaveTimeout = {PresenceLeaveTimeout}; new = {timeout}");
                         // Unlike the boolean properties, this setter and the two distance setters
                         // below write straight back to hpd. Applying a status update therefore
                         // also re-sends these three values to the device, and records usage events
                         // when IsInit is true.
-                        PresenceLeaveTimeout = waitTime2;
+                        PresenceLeaveTimeout = timeout;
                     }
 
                     if (setting.ApproachDistance.HasValue == true)
@@ -355,9 +355,9 @@ namespace UIZeroTouch.ViewModels
                         PresenceLeaveDistance = leaveDistance;
                     }
                 }
-                catch (Exception ex1)
+                catch (Exception ex)
                 {
-                    LogHelper.WriteLog("UpDateStatus (ApproachDistance & PresenceLeaveDistance) ERROR -> " + ex1.Message);
+                    LogHelper.WriteLog("UpDateStatus (ApproachDistance & PresenceLeaveDistance) ERROR -> " + ex.Message);
                 }
                
             }
