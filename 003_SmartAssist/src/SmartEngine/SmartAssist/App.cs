@@ -555,11 +555,11 @@ namespace SmartEngine.SmartAssist
                             {
                                 // For F0900 the ability array is wrapped by TransmitMsgToScene
                                 // before the menu is updated.
-                                var iuiplugin3 = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
-                                if (iuiplugin3 != null)
+                                var scenePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
+                                if (scenePlugin != null)
                                 {
                                     LogHelper.Info("set " + action, new object[0]);
-                                    iuiplugin3.SetPluginStatus(TransmitMsgToScene(data));
+                                    scenePlugin.SetPluginStatus(TransmitMsgToScene(data));
                                 }
                                 GetHostPluginResult(data);
                                 return;
@@ -578,11 +578,11 @@ namespace SmartEngine.SmartAssist
                             return;
                         case "scene_state":
                             {
-                                var iuiplugin5 = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
-                                if (iuiplugin5 != null)
+                                var scenePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
+                                if (scenePlugin != null)
                                 {
                                     LogHelper.Info("set " + action, new object[0]);
-                                    iuiplugin5.SetPluginStatus(data);
+                                    scenePlugin.SetPluginStatus(data);
                                 }
                                 return;
                             }
@@ -591,22 +591,22 @@ namespace SmartEngine.SmartAssist
                         case "tof_right":
                         case "tof_click":
                             {
-                                var iuiplugin6 = UIConfig.ControlManager.Instance.GetUIPlugin("F4004");
-                                if (iuiplugin6 != null)
+                                var gesturePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F4004");
+                                if (gesturePlugin != null)
                                 {
                                     LogHelper.Info("set " + action + " status = " + data, new object[0]);
                                     // The gesture is the action itself.
-                                    iuiplugin6.SetPluginStatus(action);
+                                    gesturePlugin.SetPluginStatus(action);
                                 }
                                 return;
                             }
                     }
 
-                    var iuiplugin7 = UIConfig.ControlManager.Instance.GetUIPlugin(action);
-                    if (iuiplugin7 != null)
+                    var actionPlugin = UIConfig.ControlManager.Instance.GetUIPlugin(action);
+                    if (actionPlugin != null)
                     {
                         LogHelper.Info("set " + action, new object[0]);
-                        iuiplugin7.SetPluginStatus(data);
+                        actionPlugin.SetPluginStatus(data);
                         return;
                     }
 
