@@ -23,7 +23,7 @@ namespace PluginAPI
         /// <summary>
         /// Serialises whole records so that lines from different threads do not interleave.
         /// </summary>
-        public static object ooo = new object();
+        public static object writeLock = new object();
 
         /// <summary>
         /// Formatting happens only when data is passed, so a message containing braces and no data
@@ -67,7 +67,7 @@ namespace PluginAPI
         /// </summary>
         public static void WriteLog(string message, StackTrace st)
         {
-            lock (ooo)
+            lock (writeLock)
             {
                 try
                 {
