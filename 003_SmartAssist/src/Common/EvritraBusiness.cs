@@ -33,7 +33,7 @@ namespace SmartAssist.Common
 
         internal static void PreInitialize()
         {
-            int l = SmartAssist.Common.BigData.BigDataMethod.Init();
+            SmartAssist.Common.BigData.BigDataMethod.Init();
             LogHelper.Debug(" // BigDataMethod.Init() over ");
         }
         /// <summary>

@@ -399,7 +399,7 @@ namespace SmartEngine.SmartAssist
                     {
                         this.Dispatcher.Invoke((Action)(() =>
                         {
-                            LogHelper.Info("SmartHomeEvent call show Homeview", new object[0]);
+                            LogHelper.Info("SmartHomeEvent call show Homeview");
                             ShowHome();
                         }));
                     }
@@ -424,7 +424,7 @@ namespace SmartEngine.SmartAssist
                     {
                         Dispatcher.Invoke(delegate
                         {
-                            LogHelper.Info("SmartEngineUnstallEvent", new object[0]);
+                            LogHelper.Info("SmartEngineUnstallEvent");
                             UnstallSmartEngine();
                         });
                     }
@@ -548,7 +548,7 @@ namespace SmartEngine.SmartAssist
                         return;
                     }
 
-                    LogHelper.Info($"callback proto ... {action} = {data}", new object[0]);
+                    LogHelper.Info($"callback proto ... {action} = {data}");
                     switch (action)
                     {
                         case "ability":
@@ -558,7 +558,7 @@ namespace SmartEngine.SmartAssist
                                 var scenePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
                                 if (scenePlugin != null)
                                 {
-                                    LogHelper.Info("set " + action, new object[0]);
+                                    LogHelper.Info("set " + action);
                                     scenePlugin.SetPluginStatus(TransmitMsgToScene(data));
                                 }
                                 GetHostPluginResult(data);
@@ -573,7 +573,7 @@ namespace SmartEngine.SmartAssist
                             return;
 
                         case "init_completed":
-                            LogHelper.Info(data + ": InitCompleted", new object[0]);
+                            LogHelper.Info(data + ": InitCompleted");
                             SetProperties.Instance.GetPluginCapability();
                             return;
                         case "scene_state":
@@ -581,7 +581,7 @@ namespace SmartEngine.SmartAssist
                                 var scenePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F0900");
                                 if (scenePlugin != null)
                                 {
-                                    LogHelper.Info("set " + action, new object[0]);
+                                    LogHelper.Info("set " + action);
                                     scenePlugin.SetPluginStatus(data);
                                 }
                                 return;
@@ -594,7 +594,7 @@ namespace SmartEngine.SmartAssist
                                 var gesturePlugin = UIConfig.ControlManager.Instance.GetUIPlugin("F4004");
                                 if (gesturePlugin != null)
                                 {
-                                    LogHelper.Info("set " + action + " status = " + data, new object[0]);
+                                    LogHelper.Info("set " + action + " status = " + data);
                                     // The gesture is the action itself.
                                     gesturePlugin.SetPluginStatus(action);
                                 }
@@ -605,12 +605,12 @@ namespace SmartEngine.SmartAssist
                     var actionPlugin = UIConfig.ControlManager.Instance.GetUIPlugin(action);
                     if (actionPlugin != null)
                     {
-                        LogHelper.Info("set " + action, new object[0]);
+                        LogHelper.Info("set " + action);
                         actionPlugin.SetPluginStatus(data);
                         return;
                     }
 
-                    LogHelper.Info("not has " + action + " Control, Set Status Error:", new object[0]);
+                    LogHelper.Info("not has " + action + " Control, Set Status Error:");
                 }
                 catch (Exception ex)
                 {
