@@ -41,7 +41,7 @@ namespace SmartEngine.SmartAssist
         private string abilityCache;
         private List<string> cacheIdList;
         private Mutex mutex;
-        private Mutex mutex1;
+        private Mutex trayMutex;
         private EventWaitHandle eventShowHome;
         private EventWaitHandle eventUnstall;
         private const int WM_COPYDATA = 74;
@@ -128,7 +128,7 @@ namespace SmartEngine.SmartAssist
         public static bool CallServiceRunSelf()
         {
             // Get the service on the local machine
-            var sc = ServiceController.GetServices();
+            var services = ServiceController.GetServices();
             var ret = false;
             
             // Creating the named mutex only probes for the tray. createdNew false means another
@@ -150,7 +150,7 @@ namespace SmartEngine.SmartAssist
             }
             if(!ret)//托盘弹窗失败
             {
-                foreach (var s in sc)
+                foreach (var s in services)
                 {
                     // 133 is sent as a custom service control code, and only to
                     // EvritraSmartService while it is running. Its handling lives in the service.
@@ -172,8 +172,8 @@ namespace SmartEngine.SmartAssist
                     UseShellExecute = true,
                     Verb = "runas"
                 };//以管理员身份运行
-                var path = new Process { StartInfo = startInfo };
-                path.Start();
+                var process = new Process { StartInfo = startInfo };
+                process.Start();
             }
             Process.GetCurrentProcess().Kill();
             return ret;
@@ -370,9 +370,9 @@ namespace SmartEngine.SmartAssist
             if (!IsTrayStart)
             {
                 // Only a non-tray start tries to claim "SmartEngineTray". UIShowTray is called
-                // only when this process created it, meaning no other holder existed. mutex1 keeps
+                // only when this process created it, meaning no other holder existed. trayMutex keeps
                 // it held.
-                mutex1 = new Mutex(true, "SmartEngineTray", out oshowing);
+                trayMutex = new Mutex(true, "SmartEngineTray", out oshowing);
                 if (oshowing)
                 {
                     SetProperties.Instance.UIShowTray();
