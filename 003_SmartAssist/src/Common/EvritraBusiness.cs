@@ -44,24 +44,24 @@ namespace SmartAssist.Common
         public void AutoRunAfterStart(bool value, string localPath)
         {
 
-            RegistryKey LocalMachine = Registry.CurrentUser;
+            RegistryKey currentUser = Registry.CurrentUser;
             string subkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
 
-            RegistryKey rk2 = LocalMachine.OpenSubKey(subkey, true);
+            RegistryKey rk = currentUser.OpenSubKey(subkey, true);
             try
             {
                 if (value)
-                    rk2.SetValue("EvritraAssistSmart", getStartPath(localPath));
+                    rk.SetValue("EvritraAssistSmart", getStartPath(localPath));
                 else
                 {
-                    if (rk2.GetValue("EvritraAssistSmart") != null)
+                    if (rk.GetValue("EvritraAssistSmart") != null)
                     {
-                        rk2.DeleteValue("EvritraAssistSmart");
+                        rk.DeleteValue("EvritraAssistSmart");
                     }
                 }
 
-               rk2.Close();
-               LocalMachine.Close();
+               rk.Close();
+               currentUser.Close();
             }
             catch (Exception ex)
             {
@@ -128,11 +128,11 @@ namespace SmartAssist.Common
         {
             try
             {
-                RegistryKey LocalMachine = Registry.CurrentUser;
-                RegistryKey rk = LocalMachine.OpenSubKey("SOFTWARE\\Evritra\\SmartEngine\\Configs\\", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                RegistryKey currentUser = Registry.CurrentUser;
+                RegistryKey rk = currentUser.OpenSubKey("SOFTWARE\\Evritra\\SmartEngine\\Configs\\", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
                 if (rk == null)
                 {
-                    rk = LocalMachine.CreateSubKey("SOFTWARE\\Evritra\\SmartEngine\\Configs\\", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    rk = currentUser.CreateSubKey("SOFTWARE\\Evritra\\SmartEngine\\Configs\\", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(propertyName, value);
                 rk.Close();
@@ -156,8 +156,8 @@ namespace SmartAssist.Common
 
             try
             {
-                RegistryKey LocalMachine = Registry.CurrentUser;
-                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Configs\", true);
+                RegistryKey currentUser = Registry.CurrentUser;
+                using RegistryKey rk = currentUser.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Configs\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(propertyName, defaultValue);
@@ -214,8 +214,8 @@ namespace SmartAssist.Common
         {
             try
             {
-                RegistryKey LocalMachine = Registry.CurrentUser;
-                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
+                RegistryKey currentUser = Registry.CurrentUser;
+                using RegistryKey rk = currentUser.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(propertyName, defaultValue);
@@ -244,11 +244,11 @@ namespace SmartAssist.Common
             StackTrace st = new StackTrace(true);
             try
             {
-                RegistryKey LocalMachine = Registry.CurrentUser;
-                RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                RegistryKey currentUser = Registry.CurrentUser;
+                RegistryKey rk = currentUser.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
                 if (rk == null)
                 {
-                    rk = LocalMachine.CreateSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    rk = currentUser.CreateSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(Key, Value);
                 rk.Close();
@@ -302,11 +302,10 @@ namespace SmartAssist.Common
 
             try
             {
-                RegistryKey LocalMachine = registryKey;
-                RegistryKey rk = LocalMachine.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                RegistryKey rk = registryKey.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
                 if (rk == null)
                 {
-                    rk = LocalMachine.CreateSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    rk = registryKey.CreateSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
                 rk.SetValue(propertyName, value);
                 rk.Close();
@@ -383,14 +382,14 @@ namespace SmartAssist.Common
         /// </summary>
         public bool GetRunAfterStart()
         {
-            RegistryKey LocalMachine = Registry.CurrentUser;
+            RegistryKey currentUser = Registry.CurrentUser;
             string subkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
 
-            RegistryKey rk2 = LocalMachine.OpenSubKey(subkey, true);
+            RegistryKey rk = currentUser.OpenSubKey(subkey, true);
             try
             {
                 string launchPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "SmartAssist");
-                string value = rk2.GetValue("EvritraAssistSmart")?.ToString() ?? "";
+                string value = rk.GetValue("EvritraAssistSmart")?.ToString() ?? "";
                 if (string.IsNullOrEmpty(value) || value != getStartPath(launchPath))
                 {
                     return false;
@@ -404,8 +403,8 @@ namespace SmartAssist.Common
             }
             finally
             {
-                rk2?.Close();
-                LocalMachine.Close();
+                rk?.Close();
+                currentUser.Close();
             }
         }
 
@@ -419,8 +418,8 @@ namespace SmartAssist.Common
             StackTrace st = new StackTrace(true);
             try
             {
-                RegistryKey LocalMachine = Registry.CurrentUser;
-                using RegistryKey rk = LocalMachine.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
+                RegistryKey currentUser = Registry.CurrentUser;
+                using RegistryKey rk = currentUser.OpenSubKey(@"SOFTWARE\Evritra\SmartEngine\Assist\", true);
                 if (rk != null)
                 {
                     var input = rk.GetValue(Key);
