@@ -524,10 +524,10 @@ namespace SmartKey.PopWindows
                 FilePathModel md = customize_btn.Tag as FilePathModel;
                 // The chosen target path is stored as Filepath. Init_customize_btn and set() read
                 // it back from there.
-                ProgramScene md1 = new ProgramScene { Name = md.Name, ProgramType = md.ProgramType, Filepath = md.FileTargetPath, ImagePath = md.ImagePath };
+                ProgramScene scene = new ProgramScene { Name = md.Name, ProgramType = md.ProgramType, Filepath = md.FileTargetPath, ImagePath = md.ImagePath };
                 // dic_mode_p is the dictionary the caller passed in, so this changes the caller's
                 // copy directly. GetDic returns that same object.
-                dic_mode_p[SelectMode] = md1;
+                dic_mode_p[SelectMode] = scene;
             }
             else if (customize_btn.Tag is ProgramScene)
             {
