@@ -360,7 +360,7 @@ namespace SmartEngine.SmartAssist
 
             LogHelper.WriteLog("reg_client");
             // Client id 6 registers SeCallBack for messages from the sync agent.
-            var reg_client = AssistSyncAgentHelper.Instance.RegisterClient(6, new SESyncStringMsgCallBack(SeCallBack));
+            var reg_client = AssistSyncAgentHelper.Instance.RegisterClient((int)PCMMessageModule.PcmMessageModuleAssist, new SESyncStringMsgCallBack(SeCallBack));
             LogHelper.WriteLog("reg_client end");
 
             SetProperties.Instance.GetPluginCapability();
