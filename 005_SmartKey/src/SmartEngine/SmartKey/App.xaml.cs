@@ -184,7 +184,7 @@ namespace SmartEngine.SmartKey
             PluginAPI.BDataMethod.Init();
             DisableWPFTabletSupport();
 
-            PluginAPI.SESyncAgentHelper.Instance.RegisterClient(8, new PluginAPI.SESyncStringMsgCallBack(SeCallBack));
+            PluginAPI.SESyncAgentHelper.Instance.RegisterClient((int)PCMMessageModule.PcmMessageModuleAssistSmartKey, new PluginAPI.SESyncStringMsgCallBack(SeCallBack));
 
 
             // The cached ability string lets the windows fill in before the agent sends its first
