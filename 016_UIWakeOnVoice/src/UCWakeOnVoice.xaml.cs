@@ -96,15 +96,15 @@ namespace UIWakeOnVoice
 
                 // Parse throws on malformed input. The catch below only logs, and no control has
                 // been changed by then.
-                JObject v = JObject.Parse(abilityStr);
-                if (v != null)
+                JObject json = JObject.Parse(abilityStr);
+                if (json != null)
                 {
-                    int wov_status = json_int(v, "F4007"); // wov开关
+                    int wov_status = json_int(json, "F4007"); // wov开关
                     // Only 2 turns the switch on. A value of 0, -1 or anything else leaves it
                     // unchecked.
                     this.cbx_wov_status.IsChecked = wov_status == 2;
 
-                    int wov_register = json_int(v, "register"); // wov是否已经注册了
+                    int wov_register = json_int(json, "register"); // wov是否已经注册了
                     showRegister = wov_register == 2;
                     LogHelper.WriteLog($"wov status = {wov_status}; wov register status = {showRegister}");
 
@@ -186,7 +186,7 @@ namespace UIWakeOnVoice
         /// <returns></returns>
         public int GetMessageModule()
         {
-            return 4007;
+            return (int)PCMMessageModule.PcmMessageModuleWakeonvoice;
         }
 
 
