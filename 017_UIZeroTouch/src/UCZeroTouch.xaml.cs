@@ -221,7 +221,7 @@ namespace UIZeroTouch
 
         public int GetMessageModule()
         {
-            return 4001;
+            return (int)_moduleId;
         }
 
         public bool GetStatus()
