@@ -137,12 +137,12 @@ namespace UIWakeOnVoice
                     return false;
                 }
 
-                JObject v = JObject.Parse(status);
-                if (v != null)
+                JObject json = JObject.Parse(status);
+                if (json != null)
                 {
                     // Only 1 counts as success. A missing or non-integer status becomes -1 and
                     // reaches the window as a failure.
-                    int wov_hist = json_int(v, "status"); // wov状态， 0失败 1成功
+                    int wov_hist = json_int(json, "status"); // wov状态， 0失败 1成功
                     LogHelper.WriteLog($"wov is register success = {wov_hist}; ");
 
                     // recordWindow is non-null only while Recording is blocked in ShowDialog, so a
